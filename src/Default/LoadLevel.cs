@@ -28,6 +28,7 @@ namespace Default
             instance = FindObjectOfType<LoadLevel>();
             if (instance == null)
                 instance = Instantiate(Resources.Load<LoadLevel>("LoadLevel"));
+            DontDestroyOnLoad(instance.gameObject);
         }
 
         public static void Show(string sceneName)

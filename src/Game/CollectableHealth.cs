@@ -1,5 +1,5 @@
 using UnityEngine;
-using Game.Tank.TankConstructor;
+using static Game.Tank.TankConstructor;
 
 namespace Game {
 	public class CollectableHealth : CollectableObject {

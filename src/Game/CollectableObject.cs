@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Game.Tank.TankConstructor;
+using static Game.Tank.TankConstructor;
 using Default.Utils;
 
 namespace Game {

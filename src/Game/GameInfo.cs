@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Default.Utils;
-using Game.Tank.TankConstructor;
+using static Game.Tank.TankConstructor;
 
 namespace Game {
 	/// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using Game.Tank.TankConstructor;
+using static Game.Tank.TankConstructor;
 
 namespace Game {
 	/// <summary>

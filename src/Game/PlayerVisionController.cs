@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using Game.Tank.TankConstructor;
+using static Game.Tank.TankConstructor;
 
 namespace Game {
 	/// <summary>

@@ -1,6 +1,6 @@
 using System.Linq;
 using UnityEngine;
-using Game.Tank.TankConstructor;
+using static Game.Tank.TankConstructor;
 
 namespace Game {
 	/// <summary>

@@ -66,6 +66,7 @@ namespace Game.Tank
             // The delay keeps counting down when negative, so any value of zero or less means the
             // stealth reveal has ended.
             invisibleDelay -= Time.deltaTime;
+            tank.TankParams.Refresh();
             if (!isActive)
                 return;
             if (moveDirection != null)

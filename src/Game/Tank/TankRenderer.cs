@@ -12,7 +12,7 @@ namespace Game.Tank
 		/// The team id is not used here. The renderer list is cached once, so renderers added later
 		/// are not shown or hidden.
 		/// </summary>
-		public void Init(int teamId)
+		public void Init(int teamId = 0)
 		{
 			this.renderers = GetComponentsInChildren<Renderer>();
 			visible = true;

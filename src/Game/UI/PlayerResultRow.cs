@@ -1,7 +1,7 @@
 using UnityEngine;
 using Default.Utils;
 using Game.Tank;
-using Game.Tank.TankConstructor;
+using static Game.Tank.TankConstructor;
 using UnityEngine.UI;
 
 namespace Game.UI

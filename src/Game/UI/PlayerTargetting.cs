@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Game.Tank;
-using Game.Tank.TankConstructor;
+using static Game.Tank.TankConstructor;
 using TankController = Game.Tank.TankController;
 
 namespace Game.UI

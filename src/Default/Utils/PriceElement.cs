@@ -1,0 +1,35 @@
+using PlayerInfo;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Default.Utils
+{
+    /// <summary>
+    /// An amount of one currency with its icon.
+    /// </summary>
+    public class PriceElement : MonoBehaviour
+    {
+        [SerializeField] private Image icon;
+        [SerializeField] private Text value;
+
+        public void Show(Price price)
+        {
+            if (icon != null)
+            {
+                icon.sprite = MoneyIconList.GetIcon(price.Type);
+            }
+
+            value.text = price.Value.ToString();
+            // Reused elements may have been hidden by an earlier, longer list.
+            gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// A premium money price.
+        /// </summary>
+        public void Show(int value)
+        {
+            Show(new Price { Type = Money.Param.PremiumMoney, Value = value });
+        }
+    }
+}

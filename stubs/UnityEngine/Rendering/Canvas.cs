@@ -1,0 +1,39 @@
+// Stands in for UnityEngine.Canvas and CanvasGroup (overlay canvas in screen pixels).
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+        /// <summary>The outermost canvas above (or this one).</summary>
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (Transform t = transform.parent; t != null; t = t.parent)
+                {
+                    Canvas c = t.GetComponent<Canvas>();
+                    if (c != null) root = c;
+                }
+                return root;
+            }
+        }
+
+        public bool isRootCanvas => rootCanvas == this;
+
+        /// <summary>The root canvas's local scale.</summary>
+        public float scaleFactor => rootCanvas.transform.localScale.x;
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        [SerializeField] float m_Alpha = 1;
+        [SerializeField] bool m_Interactable = true;
+        [SerializeField] bool m_BlocksRaycasts = true;
+        [SerializeField] bool m_IgnoreParentGroups;
+
+        public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
+        public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
+    }
+}

@@ -1,0 +1,105 @@
+// Stands in for UnityEngine.UI.Selectable, Button, Toggle and ToggleGroup (clicks only, no visual states).
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : MonoBehaviour
+    {
+        [SerializeField] bool m_Interactable = true;
+        [SerializeField] Graphic m_TargetGraphic;
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
+
+        /// <summary>Interactable itself and not switched off by a CanvasGroup above.</summary>
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                CanvasGroup g = t.GetComponent<CanvasGroup>();
+                if (g == null || !g.enabled) continue;
+                if (!g.interactable) return false;
+                if (g.ignoreParentGroups) break;
+            }
+            return true;
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && IsInteractable()) onClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] bool m_IsOn = true;
+        [SerializeField] ToggleGroup m_Group;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        public bool isOn { get => m_IsOn; set => Set(value, true); }
+        public ToggleGroup group { get => m_Group; set { m_Group = value; if (m_IsOn && value != null) value.NotifyToggleOn(this, true); } }
+
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+
+        void Set(bool value, bool notify)
+        {
+            if (m_IsOn == value) return;
+            bool grouped = m_Group != null && m_Group.isActiveAndEnabled && isActiveAndEnabled;
+            // the last toggle on in a group that may not switch off stays on
+            if (grouped && !value && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this)) return;
+            m_IsOn = value;
+            if (grouped && value) m_Group.NotifyToggleOn(this, notify);
+            if (notify) onValueChanged.Invoke(m_IsOn);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && IsInteractable()) isOn = !isOn;
+        }
+    }
+
+    public class ToggleGroup : MonoBehaviour
+    {
+        [SerializeField] bool m_AllowSwitchOff;
+
+        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
+
+        /// <summary>Switches off every other active toggle of this group.</summary>
+        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+        {
+            foreach (Toggle t in Object.FindObjectsOfType<Toggle>())
+                if (t != toggle && t.group == this && t.isOn)
+                {
+                    if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
+                }
+        }
+
+        internal bool AnyOtherOn(Toggle toggle)
+        {
+            foreach (Toggle t in Object.FindObjectsOfType<Toggle>())
+                if (t != toggle && t.group == this && t.isOn && t.isActiveAndEnabled) return true;
+            return false;
+        }
+
+        public bool AnyTogglesOn()
+        {
+            foreach (Toggle t in Object.FindObjectsOfType<Toggle>())
+                if (t.group == this && t.isOn) return true;
+            return false;
+        }
+    }
+}
