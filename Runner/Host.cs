@@ -217,9 +217,10 @@ public static class Host
         {
             var r = g.GetComponent<Renderer>();
             var c = g.GetComponent<Collider>();
-            if (r == null && c == null) continue;
+            var cam = g.GetComponent<Camera>();
+            if (r == null && c == null && cam == null) continue;
             var p = g.transform.position;
-            Console.WriteLine(string.Format(Inv, "{0} ({1:0.00}, {2:0.00}, {3:0.00}) enabled={4}", Path(g), p.x, p.y, p.z, r != null ? r.enabled : c.enabled));
+            Console.WriteLine(string.Format(Inv, "{0} ({1:0.00}, {2:0.00}, {3:0.00}) enabled={4}", Path(g), p.x, p.y, p.z, r != null ? r.enabled : c != null ? c.enabled : cam.enabled));
         }
     }
 

@@ -10,7 +10,6 @@ using Dordevel;
 using Game.AI;
 using Hangar.Equipment;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -20,13 +19,13 @@ public class AroundTests
     static string prefs;
 
     /// <summary>Starts a quiet scene; a new prefs file unless keepPrefs.</summary>
-    static void Start(bool keepPrefs = false)
+    static void Start(string scene = "DordevelAdsTestScene", bool keepPrefs = false)
     {
         if (!keepPrefs || prefs == null)
             prefs = Path.Combine(Path.GetTempPath(), "around-" + Guid.NewGuid().ToString("N") + ".json");
         Environment.SetEnvironmentVariable("UNITY_PREFS", prefs);
         Environment.SetEnvironmentVariable("UNITY_SEED", "5");
-        Host.Start("DordevelAdsTestScene");
+        Host.Start(scene);
     }
 
     static string Capture(Action a)
@@ -50,17 +49,17 @@ public class AroundTests
             for (int i = 0; i < 12; i++) played.Add(SoundManager.Play("ButtonClick", new Vector3(i, 0, 0)));
         });
         Assert.DoesNotContain("doesn't exist", log);
-        AudioClip shot = played[0].clip;
-        for (int i = 0; i < 12; i++) played.Add(SoundManager.Play(shot, new Vector3(0, 0, i)));
+        AudioClip clip = played[0].clip;
+        for (int i = 0; i < 12; i++) played.Add(SoundManager.Play(clip, new Vector3(0, 0, i)));
         Assert.Equal(24, played.Distinct().Count());
         Assert.Equal(24, Pool.Count);
-        Assert.All(played, s => Assert.True(s.isPlaying && s.spatialBlend == 1f && s.clip == shot && s.clip.name == "ButtonClick"));
+        Assert.All(played, s => Assert.True(s.isPlaying && s.spatialBlend == 1f && s.clip == clip && s.clip.name == "ButtonClick"));
         Assert.Equal(new Vector3(0, 0, 11), played[23].transform.position);
 
-        Host.Run("wait " + (shot.length + 0.2f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Host.Run("wait " + (clip.length + 0.2f).ToString(System.Globalization.CultureInfo.InvariantCulture));
         Assert.All(played, s => Assert.False(s.gameObject.activeSelf));
         // Free sources are reused: the pool does not grow again.
-        for (int i = 0; i < 24; i++) SoundManager.Play(shot);
+        for (int i = 0; i < 24; i++) SoundManager.Play(clip);
         Assert.Equal(24, Pool.Count);
         Assert.Contains("Sound Missing doesn't exist", Capture(() => Assert.Null(SoundManager.Play("Missing"))));
     }
@@ -213,5 +212,15 @@ public class AroundTests
         point.Points = new List<Vector3> { new Vector3(5, 30, 5), new Vector3(-10, -20, 3), new Vector3(400, 7, 0) };
         point.GroundWayPoints();
         Assert.Equal(new[] { new Vector3(5, 1, 5), new Vector3(-10, 1, 3), new Vector3(400, 7, 0) }, point.Points);
+    }
+    [Fact]
+    public void J20_BattleShotPlaysAListedClipAtTheGun()
+    {
+        Start("FirstLevel");
+        Host.Run("wait 0.5", "tap ButtonsField/Panel/Fire", "wait 0.1");
+        var busy = Pool.Where(s => s.gameObject.activeSelf).ToList();
+        Assert.All(busy, s => Assert.Contains(s.clip.name, SoundList.GetSoundNames()));
+        Vector3 player = Game.GameInfo.PlayerTank.transform.position;
+        Assert.Contains(busy, s => s.spatialBlend == 1f && Vector3.Distance(s.transform.position, player) < 5);
     }
 }

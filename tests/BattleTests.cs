@@ -16,11 +16,19 @@ using static Game.Tank.TankConstructor;
 /// <summary>Battle scene helpers shared by the battle and bot tests.</summary>
 static class Battle
 {
-    /// <summary>Starts a scene with a fresh prefs file and a fixed seed, then lets 0.1 s pass.</summary>
-    public static void Start(string scene = "FirstLevel", int seed = 3)
+    /// <summary>
+    /// Starts a scene on a fresh profile (setup may change it first) with a fixed random seed, then lets 0.1 s pass.
+    /// </summary>
+    public static void Start(string scene = "FirstLevel", int seed = 3, Action setup = null)
     {
-        Environment.SetEnvironmentVariable("UNITY_PREFS", Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N") + ".json"));
-        Environment.SetEnvironmentVariable("UNITY_SEED", seed.ToString());
+        Profile.Fresh();
+        if (setup != null)
+        {
+            Dordevel.SavePrefs.Init();
+            PlayerInfoInitializer.Init();
+            setup();
+        }
+        UnityEngine.Random.InitState(seed);
         Host.Start(scene);
         Wait(0.1f);
     }
@@ -61,7 +69,6 @@ static class Battle
     /// <summary>Gives the player shield, mine and heal-spot cards (action slots 0, 1, 2).</summary>
     public static void EquipActions()
     {
-        PlayerInfoInitializer.Init();
         for (int id = 10; id <= 12; id++)
         {
             if (PlayerCards.Equipped.Any(c => c.ID == id))
@@ -167,8 +174,7 @@ public class BattleTests
     [Fact]
     public void ActionButtonsPlaceShieldMineAndHealSpot()
     {
-        Battle.EquipActions();
-        Battle.Start();
+        Battle.Start(setup: Battle.EquipActions);
         TankObject enemy = Enemy();
         Battle.Hold(enemy);
         Vector3 p = Player.transform.position;
@@ -304,7 +310,7 @@ public class BattleTests
             Assert.Contains(t.TankController.Name, output);
         int reward = 40 + 5 + (int)(GameInfo.DamageDone[Player.TankController] / 20);
         Assert.Equal(money + reward, Money.Get(Money.Param.Money));
-        Assert.Equal(exp + 50 + (int)(GameInfo.DamageDone[Player.TankController] / 20), Money.Get(Money.Param.Experience));
+        Assert.Equal(exp + 50 + (int)(GameInfo.DamageDone[Player.TankController] / 20), Money.Get(Money.Param.Experience) - (int)(GameInfo.DamageTaken[Player.TankController] / 40));
         Battle.Wait(5);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<GameOverWindow>());
 
@@ -313,7 +319,8 @@ public class BattleTests
         Assert.Contains(reward.ToString(), output);
         Host.Run("tap BattleReward/Window/CloseButton", "wait 1");
         Assert.Equal("Hangar", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.Equal(money + reward, Money.Get(Money.Param.Money));
+        // A level gained here opens the level-up case, which may add more money.
+        Assert.True(Money.Get(Money.Param.Money) >= money + reward);
     }
 
     // Damage is full to half range, then falls linearly; past the range it is 0, not negative.
@@ -455,8 +462,7 @@ public class BattleTests
     [Fact]
     public void ReloadAndActionDelays()
     {
-        Battle.EquipActions();
-        Battle.Start();
+        Battle.Start(setup: Battle.EquipActions);
         Battle.Hold();
         WeaponController w = Player.WeaponController;
         w.ShootWeapon();

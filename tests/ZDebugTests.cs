@@ -1,10 +1,15 @@
 using System; using System.Linq; using Xunit; using Game; using UnityEngine;
 public class ZDebugTests {
   [Fact] public void Dbg() {
-    Battle.Start();
-    Battle.Hold();
-    Battle.Team(1)[0].TankController.Hit(100000, Battle.Player.TankController);
-    string s = Battle.Wait(242) + Host.Run("screen", "tap GameOverTwoTeams/Window/HangarButton", "screen", "tap BattleReward/Window/CloseButton", "wait 1", "screen");
+    string s = "";
+    for (int k = 0; k < 3; k++) {
+      Profile.Fresh(); Dordevel.SavePrefs.Init(); PlayerInfo.PlayerInfoInitializer.Init();
+      UnityEngine.Random.InitState(3);
+      float v = UnityEngine.Random.value;
+      UnityEngine.Random.InitState(3);
+      Host.Start("FirstLevel");
+      s += v + " " + string.Join(",", GameInfo.Tanks.Select(t => t.TankController.Name)) + "\n";
+    }
     System.IO.File.WriteAllText("/tmp/dbg.txt", s);
   }
 }

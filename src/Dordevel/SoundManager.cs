@@ -134,6 +134,7 @@ namespace Dordevel
 
             // Throws if the name is not in SoundList; unlike Play(string), there is no existence
             // check here.
+            SoundList.Init();
             instance.MusicSource.clip = SoundList.Sounds[name];
             instance.MusicSource.Play();
         }
@@ -163,6 +164,7 @@ namespace Dordevel
 
         public static AudioSource Play(string name, bool loop = false)
         {
+            SoundList.Init();
             if (SoundList.Sounds == null || !SoundList.Sounds.ContainsKey(name))
             {
                 Debug.LogWarning("Sound " + name + " doesn't exist");
@@ -197,6 +199,7 @@ namespace Dordevel
 
         public static AudioSource Play(string name, Vector3 position, bool loop = false)
         {
+            SoundList.Init();
             if (SoundList.Sounds == null || !SoundList.Sounds.ContainsKey(name))
             {
                 Debug.LogWarning("Sound " + name + " doesn't exist");

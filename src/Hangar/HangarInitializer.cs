@@ -33,7 +33,7 @@ namespace Hangar
 
         IEnumerator Start()
         {
-            LevelUp.Show();
+            LevelUp.Show(null);
             
             camera.Init();
             HangarInfo.Camera = camera;

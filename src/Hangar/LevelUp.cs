@@ -44,7 +44,7 @@ namespace Hangar {
       }
     }
 
-    public static void Show(Action onClose = null) {
+    public static void Show(Action onClose) {
       // The first call only records the level, so the window appears only after the level has
       // changed since the last call; onClose still runs at once.
       if (lastLevel == 0 || lastLevel == PlayerInfo.PlayerLevel.Level) {
