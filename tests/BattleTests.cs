@@ -28,7 +28,7 @@ static class Battle
             PlayerInfoInitializer.Init();
             setup();
         }
-        UnityEngine.Random.InitState(seed);
+        Environment.SetEnvironmentVariable("UNITY_SEED", seed.ToString());
         Host.Start(scene);
         Wait(0.1f);
     }
@@ -113,7 +113,7 @@ public class BattleTests
     [Fact]
     public void TanksStartAtTheirTeamsPoints()
     {
-        Battle.Start();
+        Profile.Fresh();
         Host.Start("FirstLevel");
         var map = UnityEngine.Object.FindObjectOfType<MapInfo>();
         foreach (var t in GameInfo.Tanks)
@@ -419,7 +419,7 @@ public class BattleTests
         Battle.Put(ally, -20, -20);
         Battle.Put(enemy, 3, 3);
         Battle.Wait(0.2f);
-        Assert.Empty(VisibilityController.GetTeamVisible(0).Where(t => t == enemy));
+        Assert.DoesNotContain(enemy, VisibilityController.GetTeamVisible(0));
         Assert.Contains(Player, VisibilityController.GetTeamVisible(1));
         Assert.DoesNotContain(enemy, VisibilityController.GetTeamVisible(1));
 

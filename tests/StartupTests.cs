@@ -20,11 +20,11 @@ static class Profile
     public static string Fresh()
     {
         foreach (var t in new[] { typeof(SavePrefs), typeof(PlayerInfoInitializer), typeof(PlayerCards), typeof(PlayerCases),
-            typeof(PlayerStatistics), typeof(PlayerLevel), typeof(WeaponList), typeof(CardList), typeof(CaseList) })
+            typeof(PlayerStatistics), typeof(PlayerLevel), typeof(Money), typeof(Hangar.LevelUp), typeof(WeaponList), typeof(CardList), typeof(CaseList) })
             foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 object v = f.IsLiteral ? null : f.GetValue(null);
-                if (f.Name == "initialized" || f.Name == "level") f.SetValue(null, Convert.ChangeType(0, f.FieldType));
+                if (f.Name == "initialized" || f.Name == "level" || f.Name == "lastLevel") f.SetValue(null, Convert.ChangeType(0, f.FieldType));
                 else if (f.Name == "instance" || f.Name == "data") f.SetValue(null, null);
                 else if (v is IList l && !(v is Array)) l.Clear();
                 else if (v is IDictionary d) d.Clear();
@@ -155,7 +155,7 @@ public class StartupTests
 
         string output = Profile.Process(prefs, "wait 10", "screen", "tap HangarUI/MainScreen/EquipmentButton", "tap EquipmentWindow/Tabs/Weapon", "wait 1", "screen");
 
-        Assert.True(output.Contains("Money/Count: 750"), Money.Get(Money.Param.Money) + output);
+        Assert.Contains("Money/Count: 750", output);
         Assert.Contains("PlayerBar/Name: " + name, output);
         Assert.DoesNotContain("Slot0/Empty", output);
         Assert.Contains("Slot1/Empty", output);

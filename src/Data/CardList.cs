@@ -54,7 +54,7 @@ namespace Data
                 if (instance == null)
                 {
                     instance = Resources.Load<CardList>("CardList");
-                    instance.FillDictionaries();
+                    if (instance != null) instance.FillDictionaries();
                 }
                 return instance;
             }
@@ -64,7 +64,8 @@ namespace Data
         public static void LoadFromGD(System.Action onLoadEnd)
         {
             CardList.onLoadEnd = onLoadEnd;
-            Instance.FillDictionaries();
+            if (Instance == null)
+                Debug.Log("CardList asset is missing");
             GoogleDocsLoader.Load(googleDocsUrl, Parser);
         }
 
@@ -158,9 +159,7 @@ namespace Data
                             case "RareMultiplier": instance.RareMultipliers = GoogleDocsLoader.GetFloatValuesFromRow(row); break;
                             case "UpgradePrice": instance.UpgradePrices = GoogleDocsLoader.GetFloatValuesFromRow(row); break;
                             case "ID":
-                                int id = Sheet.Int(row[1]);
-                                card = instance.chassis.Cast<CardBase>().Concat(instance.towers).Concat(instance.weapons)
-                                    .Concat(instance.actionWeapons).Concat(instance.passives).FirstOrDefault(c => c.ID == id);
+                                if (!byId.TryGetValue(Sheet.Int(row[1]), out card)) card = null;
                                 break;
                             case "Name": if (card != null) card.Name = row[1]; break;
                             case "Description": if (card != null) card.Description = row[1]; break;
@@ -185,7 +184,7 @@ namespace Data
             {
             }
 
-            instance.FillDictionaries();
+            if (instance != null) instance.FillDictionaries();
             var callback = onLoadEnd;
             onLoadEnd = null;
             if (callback != null) callback.Invoke();

@@ -86,6 +86,8 @@ namespace Game {
 				DamageTaken[who] += damage;
 			if (from != null && DamageDone.ContainsKey(from))
 				DamageDone[from] += damage;
+			if (from != null && Hits.ContainsKey(from))
+				Hits[from]++;
 		}
 
 		/// <summary>

@@ -38,6 +38,7 @@ namespace Game.AI {
 			if (aimPoint == null)
 				aimPoint = new GameObject(tank.name + "_Aim").transform;
 			tank.TankController.SetControl(() => input);
+			tank.TankController.OnHit.RemoveListener(OnHit);
 			tank.TankController.OnHit.AddListener(OnHit);
 			thinkTimer = Random.Range(0f, ReactionTime);
 		}

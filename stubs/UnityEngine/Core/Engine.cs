@@ -75,6 +75,7 @@ namespace UnityEngine
             foreach (var g in roots.ToArray()) DestroyNow(g);
             roots.Clear(); version++; coroutines.Clear(); invokes.Clear(); pending.Clear();
             Time.Reset();
+            Random.Reset();
             fixedAcc = 0;
         }
 
