@@ -1,4 +1,4 @@
-// Stand-in for Unity's asset database: reads JSON assets (Resources) and scenes in the SPEC.md format.
+// Stand-in for Unity's asset database: reads JSON assets (Resources) and scenes in the format the README describes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
