@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,26 +9,6 @@ namespace Dordevel
     /// </summary>
     public static class Localizator
     {
-        [CreateAssetMenu(fileName = "Assets/Resources/Localization", menuName = "Dordevel/Config/Localization", order = 1)]
-        public class LocalizationTable : ScriptableObject
-        {
-            public Language[] Languages;
-        }
-
-        [Serializable]
-        public class Language
-        {
-            public string Name;
-            public Entry[] Strings;
-        }
-
-        [Serializable]
-        public class Entry
-        {
-            public string Key;
-            public string Value;
-        }
-
         private static Dictionary<string, Dictionary<string, string>> tables;
         private static string firstLanguage;
 

@@ -8,12 +8,12 @@ namespace Dordevel.Crypto
 {
     /// <summary>
     /// Save-file helpers: a type-tagged binary format that keeps the runtime types of int, long, float,
-    /// bool, string, byte[], string[], int[] and Dictionary&lt;string,object&gt;; AES with a built-in key;
+    /// string, byte[], string[], int[] and Dictionary&lt;string,object&gt;; AES with a built-in key;
     /// SHA-256 and hex.
     /// </summary>
     public static class Crypto
     {
-        private enum Tag : byte { Null, Int, Long, Float, Double, Bool, String, Bytes, Strings, Ints, Dictionary }
+        private enum Tag : byte { Null, Int, Long, Float, String, Bytes, Strings, Ints, Dictionary }
 
         private static readonly byte[] key = Encoding.UTF8.GetBytes("tanks-save-key-0123456789abcdef!");
 
@@ -42,8 +42,6 @@ namespace Dordevel.Crypto
                 case int v: w.Write((byte)Tag.Int); w.Write(v); break;
                 case long v: w.Write((byte)Tag.Long); w.Write(v); break;
                 case float v: w.Write((byte)Tag.Float); w.Write(v); break;
-                case double v: w.Write((byte)Tag.Double); w.Write(v); break;
-                case bool v: w.Write((byte)Tag.Bool); w.Write(v); break;
                 case string v: w.Write((byte)Tag.String); w.Write(v); break;
                 case byte[] v: w.Write((byte)Tag.Bytes); w.Write(v.Length); w.Write(v); break;
                 case string[] v:
@@ -71,8 +69,6 @@ namespace Dordevel.Crypto
                 case Tag.Int: return r.ReadInt32();
                 case Tag.Long: return r.ReadInt64();
                 case Tag.Float: return r.ReadSingle();
-                case Tag.Double: return r.ReadDouble();
-                case Tag.Bool: return r.ReadBoolean();
                 case Tag.String: return r.ReadString();
                 case Tag.Bytes: return r.ReadBytes(r.ReadInt32());
                 case Tag.Strings:
@@ -105,7 +101,9 @@ namespace Dordevel.Crypto
             {
                 aes.Key = key;
                 aes.GenerateIV();
-                byte[] cipher = aes.EncryptCbc(data, aes.IV);
+                byte[] cipher;
+                using (var encryptor = aes.CreateEncryptor())
+                    cipher = encryptor.TransformFinalBlock(data, 0, data.Length);
                 var result = new byte[aes.IV.Length + cipher.Length];
                 Buffer.BlockCopy(aes.IV, 0, result, 0, aes.IV.Length);
                 Buffer.BlockCopy(cipher, 0, result, aes.IV.Length, cipher.Length);
@@ -120,24 +118,30 @@ namespace Dordevel.Crypto
                 aes.Key = key;
                 var iv = new byte[16];
                 Buffer.BlockCopy(data, 0, iv, 0, 16);
-                return aes.DecryptCbc(new ReadOnlySpan<byte>(data, 16, data.Length - 16), iv);
+                aes.IV = iv;
+                using (var decryptor = aes.CreateDecryptor())
+                    return decryptor.TransformFinalBlock(data, 16, data.Length - 16);
             }
         }
 
         /// <summary>Lower-case hex of the SHA-256 of the UTF-8 text.</summary>
         public static string SHA256(string text)
         {
-            return ConvertToHex(System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(text)));
+            using (var sha = System.Security.Cryptography.SHA256.Create())
+                return ConvertToHex(sha.ComputeHash(Encoding.UTF8.GetBytes(text)));
         }
 
         public static string ConvertToHex(byte[] data)
         {
-            return Convert.ToHexString(data).ToLowerInvariant();
+            return BitConverter.ToString(data).Replace("-", "").ToLowerInvariant();
         }
 
         public static byte[] ConvertFromHex(string hex)
         {
-            return Convert.FromHexString(hex);
+            var data = new byte[hex.Length / 2];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
+            return data;
         }
     }
 }

@@ -24,7 +24,6 @@ namespace Game.AI {
 		bool wasHit;
 
 		public TankController Target { get { return target; } }
-		public Vector3 Waypoint { get { return waypoint; } }
 		/// <summary>Seconds between decisions: 1.2 at skill 0, 0.2 at skill 1.</summary>
 		public float ReactionTime { get { return Mathf.Lerp(1.2f, 0.2f, skill); } }
 		/// <summary>Largest sideways aim miss in units: 3 at skill 0, none at skill 1.</summary>

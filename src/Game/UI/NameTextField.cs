@@ -4,12 +4,11 @@ using UnityEngine.UI;
 namespace Game.UI
 {
     /// <summary>
-    /// A tank name label; names longer than maxLength are cut with an ellipsis.
+    /// A tank name label over its Text.
     /// </summary>
     public class NameTextField : MonoBehaviour
     {
         [SerializeField] private Text textComponent;
-        [SerializeField] private int maxLength = 14;
 
         public Text TextComponent
         {
@@ -24,11 +23,7 @@ namespace Game.UI
         public string text
         {
             get { return TextComponent.text; }
-            set
-            {
-                string s = value ?? string.Empty;
-                TextComponent.text = s.Length > maxLength ? s.Substring(0, maxLength - 1) + "…" : s;
-            }
+            set { TextComponent.text = value; }
         }
     }
 }

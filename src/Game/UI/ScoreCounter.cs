@@ -17,8 +17,6 @@ namespace Game.UI
         private Action onTimeOver;
         private bool running;
 
-        public float TimeLeft => timeLeft;
-
         public void Init(float roundSeconds, Action onTimeOver)
         {
             timeLeft = roundSeconds;
