@@ -69,7 +69,7 @@ public static class Host
                 break;
             case "tapat":
                 var p = new Vector2(float.Parse(nums[0], Inv), float.Parse(nums[1], Inv));
-                if ((g = HitTest(p)) != null) Tap(g, p); else { Console.WriteLine("nothing at " + rest); Step(); }
+                if ((g = HitTest(p)) != null) Tap(g, p); else { Console.WriteLine("nothing at " + rest); TapFrame(); }
                 break;
             case "hold":
                 if ((g = Find(rest)) == null) break;

@@ -70,7 +70,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     if (!all[i].isTrigger && !all[j].isTrigger) continue;
-                    if (bodies[i] != null && bodies[i] == bodies[j]) continue;
+                    if (bodies[i] == bodies[j]) continue; // both static, or parts of one body
                     if (!shapes[i].Overlaps(shapes[j])) continue;
                     Collider a = all[i], b = all[j];
                     int k = touching.FindIndex(p => p.a == a && p.b == b || p.a == b && p.b == a);
