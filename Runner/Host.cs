@@ -73,7 +73,7 @@ public static class Host
                 break;
             case "hold":
                 if ((g = Find(rest)) == null) break;
-                var d = Data(g, Center(g));
+                var d = Data(Center(g));
                 Send<IPointerEnterHandler>(g, h => h.OnPointerEnter(d));
                 Send<IPointerDownHandler>(g, h => h.OnPointerDown(d));
                 held = g;
@@ -81,7 +81,7 @@ public static class Host
                 break;
             case "release":
                 if ((g = Find(rest)) == null) break;
-                var r = Data(g, Center(g));
+                var r = Data(Center(g));
                 Send<IPointerUpHandler>(g, h => h.OnPointerUp(r));
                 if (held == g) Send<IPointerClickHandler>(g, h => h.OnPointerClick(r));
                 Send<IPointerExitHandler>(g, h => h.OnPointerExit(r));
@@ -108,12 +108,11 @@ public static class Host
 
     static void TapFrame() { Input.tap = true; Step(); Input.tap = false; }
 
-    static PointerEventData Data(GameObject g, Vector2 p) =>
-        new PointerEventData { position = p, pressPosition = p, pointerCurrentRaycast = new RaycastResult { gameObject = g, screenPosition = p } };
+    static PointerEventData Data(Vector2 p) => new PointerEventData { position = p };
 
     static void Tap(GameObject g, Vector2 p)
     {
-        var d = Data(g, p);
+        var d = Data(p);
         Send<IPointerEnterHandler>(g, h => h.OnPointerEnter(d));
         Send<IPointerDownHandler>(g, h => h.OnPointerDown(d));
         Send<IPointerUpHandler>(g, h => h.OnPointerUp(d));
@@ -124,7 +123,7 @@ public static class Host
 
     static void Drag(GameObject g, Vector2 a, Vector2 b)
     {
-        var d = Data(g, a);
+        var d = Data(a);
         Send<IPointerEnterHandler>(g, h => h.OnPointerEnter(d));
         Send<IPointerDownHandler>(g, h => h.OnPointerDown(d));
         TapFrame();
@@ -135,13 +134,10 @@ public static class Host
             var np = a + (b - a) * ((float)i / steps);
             d.delta = np - d.position;
             d.position = np;
-            d.pointerCurrentRaycast = new RaycastResult { gameObject = HitTest(np), screenPosition = np };
             Send<IDragHandler>(g, h => h.OnDrag(d));
             Step();
         }
         Send<IEndDragHandler>(g, h => h.OnEndDrag(d));
-        var target = HitTest(b);
-        if (target != null) Send<IDropHandler>(target, h => h.OnDrop(d));
         Send<IPointerUpHandler>(g, h => h.OnPointerUp(d));
         Send<IPointerExitHandler>(g, h => h.OnPointerExit(d));
         Step();

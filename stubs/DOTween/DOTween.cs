@@ -218,13 +218,13 @@ namespace DG.Tweening
         public static TweenerCore<float, float, FloatOptions> DOFade(this CanvasGroup target, float endValue, float duration)
             => DOTween.Make<float, FloatOptions>(target, () => target.alpha, v => target.alpha = v, endValue, duration, DOTween.LerpF);
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-            => DOTween.Make<Vector3, VectorOptions>(target, () => target.localPosition, v => target.localPosition = snapping ? Round(v) : v, endValue, duration, DOTween.LerpV3);
+        public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration)
+            => DOTween.Make<Vector3, VectorOptions>(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, DOTween.LerpV3);
 
         /// <summary>Fast mode: each Euler angle turns the short way round.</summary>
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
             => DOTween.Make<Vector3, VectorOptions>(target, () => target.localEulerAngles, v => target.localEulerAngles = v, endValue, duration,
-                (a, b, t) => t >= 1 ? b : mode == RotateMode.Fast ? DOTween.LerpV3(a, new Vector3(a.x + Delta(a.x, b.x), a.y + Delta(a.y, b.y), a.z + Delta(a.z, b.z)), t) : DOTween.LerpV3(a, b, t));
+                (a, b, t) => t >= 1 ? b : DOTween.LerpV3(a, new Vector3(a.x + Delta(a.x, b.x), a.y + Delta(a.y, b.y), a.z + Delta(a.z, b.z)), t));
 
         static float Delta(float from, float to)
         {
@@ -233,7 +233,5 @@ namespace DG.Tweening
             if (d < -180f) d += 360f;
             return d;
         }
-
-        static Vector3 Round(Vector3 v) => new Vector3(MathF.Round(v.x), MathF.Round(v.y), MathF.Round(v.z));
     }
 }

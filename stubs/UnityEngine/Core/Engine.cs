@@ -256,7 +256,7 @@ namespace UnityEngine
         }
 
         /// <summary>Instantiate: clones the tree, remaps references inside it, then wakes the clone.</summary>
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, string newName)
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (original is null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>();
@@ -269,8 +269,8 @@ namespace UnityEngine
             }
             var src = original as GameObject ?? ((Component)original).go;
             var root = CloneTree(src, map);
-            root.nm = newName ?? src.nm + "(Clone)";
-            if (parent != null) root.tr.SetParent(parent, worldStays);
+            root.nm = src.nm + "(Clone)";
+            if (parent != null) root.tr.SetParent(parent, false);
             else if (!(root.tr is RectTransform)) { root.tr.lp = src.tr.position; root.tr.lr = src.tr.rotation; }
             if (parent == null || !parent.go.inert) Activate(new List<GameObject> { root });
             return map[original];

@@ -149,7 +149,6 @@ namespace UnityEngine
             if (t.IsEnum) return Enum.ToObject(t, j.GetInt64());
             if (t == typeof(bool)) return j.GetBoolean();
             if (t.IsPrimitive) return System.Convert.ChangeType(j.GetDouble(), t, CultureInfo.InvariantCulture);
-            if (t == typeof(LayerMask)) return (LayerMask)j.GetInt32();
             if (j.ValueKind == JsonValueKind.Array)
             {
                 if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))

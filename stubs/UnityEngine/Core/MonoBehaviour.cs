@@ -15,7 +15,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = this, first = routine };
+            var c = new Coroutine { owner = this };
             c.stack.Push(routine);
             Engine.coroutines.Add(c);
             c.Step();
@@ -30,10 +30,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Engine.coroutines) if (c.owner == this && c.first == routine) c.done = true;
-        }
         public void StopAllCoroutines()
         {
             foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true;
@@ -42,18 +38,9 @@ namespace UnityEngine
         /// <summary>Calls the method after time seconds of scaled time, even while inactive.</summary>
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Inv { owner = this, method = methodName, at = Time.time + time });
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
-        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking() => Engine.invokes.Exists(i => i.owner == this);
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.method == methodName);
     }
 
     public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
 
     /// <summary>Scene load progress: climbs to 0.9 over a few frames, then the load happens and isDone is set.</summary>
     public class AsyncOperation : YieldInstruction
@@ -69,14 +56,11 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
-        internal float until;
         internal bool done;
         internal int frame;
-        internal IEnumerator first;
 
         bool Ready() => wait switch
         {
-            WaitForSeconds _ => Time.time >= until,
             AsyncOperation a => a.isDone,
             Coroutine c => c.done,
             _ => true,
@@ -99,7 +83,6 @@ namespace UnityEngine
                 if (y is IEnumerator n) { stack.Push(n); continue; }
                 wait = y;
                 frame = Time.frames;
-                if (y is WaitForSeconds w) until = Time.time + w.seconds;
                 return;
             }
         }

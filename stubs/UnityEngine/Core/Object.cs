@@ -21,7 +21,6 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => base.Equals(other);
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -34,16 +33,8 @@ namespace UnityEngine
             if (g != null) g.transform.root.gameObject.ddol = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Instantiate(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Instantiate(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var r = (T)Engine.Instantiate(original, null, false, null);
-            var t = (r as GameObject)?.transform ?? (r as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return r;
-        }
+        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Instantiate(original, parent);
 
         public static T FindObjectOfType<T>() where T : Object
         {

@@ -20,21 +20,15 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get => scale; set => scale = Math.Max(0, value); }
         public static float time => inFixed ? ft : t;
-        public static float fixedTime => ft;
-        public static float unscaledTime => ut;
         public static float realtimeSinceStartup => ut;
-        public static int frameCount => frames;
     }
 
     public static class Debug
     {
         static string S(object m) => m?.ToString() ?? "Null";
         public static void Log(object message) => Console.Out.WriteLine(S(message));
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + S(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + S(message));
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Console.Out.WriteLine("Exception: " + exception);
     }
 
@@ -43,7 +37,6 @@ namespace UnityEngine
     {
         class Data
         {
-            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
             public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
@@ -72,8 +65,8 @@ namespace UnityEngine
             Save();
         }
 
-        public static bool HasKey(string key) => D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key);
-        public static void DeleteKey(string key) { D.ints.Remove(key); D.floats.Remove(key); D.strings.Remove(key); }
+        public static bool HasKey(string key) => D.floats.ContainsKey(key) || D.strings.ContainsKey(key);
+        public static void DeleteKey(string key) { D.floats.Remove(key); D.strings.Remove(key); }
         public static void DeleteAll() { _ = D; d = new Data(); Save(); }
         public static void Save() => File.WriteAllText(file, JsonSerializer.Serialize(D));
         public static string GetString(string key) => GetString(key, "");
@@ -82,9 +75,6 @@ namespace UnityEngine
         public static float GetFloat(string key) => GetFloat(key, 0);
         public static float GetFloat(string key, float defaultValue) => D.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetFloat(string key, float value) => Set(D.floats, key, value);
-        public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue) => D.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static void SetInt(string key, int value) => Set(D.ints, key, value);
     }
 
     /// <summary>The runner sets which keys are down this frame, and whether a tap began.</summary>
@@ -113,6 +103,5 @@ namespace UnityEngine
     {
         /// <summary>src/Resources/&lt;path&gt;.json; for a component type, that component on the prefab root.</summary>
         public static T Load<T>(string path) where T : Object => Loader.Pick(Loader.Load(path), typeof(T)) as T;
-        public static Object Load(string path) => Loader.Load(path);
     }
 }

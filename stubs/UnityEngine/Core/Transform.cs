@@ -1,10 +1,9 @@
 // Stand-in for Unity's Transform, RectTransform and RectTransformUtility (UI positions are screen pixels).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform par;
         internal readonly List<Transform> kids = new List<Transform>();
@@ -21,7 +20,6 @@ namespace UnityEngine
             get => par == null ? LP : par.TransformPoint(LP);
             set => LP = par == null ? value : par.InverseTransformPoint(value);
         }
-        public Quaternion localRotation { get => lr; set => lr = value; }
         public Quaternion rotation
         {
             get => par == null ? lr : par.rotation * lr;
@@ -45,8 +43,6 @@ namespace UnityEngine
             if (par != null) p = par.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(lr) * (p - LP), ls);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 
         public void LookAt(Transform target) => LookAt(target.position);
@@ -79,17 +75,6 @@ namespace UnityEngine
             Engine.SyncTree(go);
         }
 
-        public Transform Find(string n)
-        {
-            var t = this;
-            foreach (var part in n.Split('/'))
-            {
-                t = t.kids.Find(k => k.go.nm == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
-
         public int GetSiblingIndex() => par != null ? par.kids.IndexOf(this) : Engine.roots.IndexOf(go);
         public void SetSiblingIndex(int index)
         {
@@ -98,10 +83,6 @@ namespace UnityEngine
             par.kids.Remove(this);
             par.kids.Insert(System.Math.Clamp(index, 0, par.kids.Count), this);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 
         internal void CopyLocal(Transform s)
         {
@@ -181,7 +162,5 @@ namespace UnityEngine
             localPoint = rect.InverseTransformPoint(screenPoint);
             return true;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => rect.rect.Contains(rect.InverseTransformPoint(screenPoint));
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) => RectangleContainsScreenPoint(rect, screenPoint);
     }
 }

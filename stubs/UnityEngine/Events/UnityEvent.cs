@@ -61,7 +61,6 @@ namespace UnityEngine.Events
         public UnityEvent() { }
         public void AddListener(UnityAction call) => ls.Add(call);
         public void RemoveListener(UnityAction call) => ls.Remove(call);
-        public void RemoveAllListeners() => ls.Clear();
         public void Invoke()
         {
             InvokePersistent(Array.Empty<object>());
@@ -76,7 +75,6 @@ namespace UnityEngine.Events
         public UnityEvent() { }
         public void AddListener(UnityAction<T0> call) => ls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => ls.Remove(call);
-        public void RemoveAllListeners() => ls.Clear();
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });
@@ -91,7 +89,6 @@ namespace UnityEngine.Events
         public UnityEvent() { }
         public void AddListener(UnityAction<T0, T1> call) => ls.Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => ls.Remove(call);
-        public void RemoveAllListeners() => ls.Clear();
         public void Invoke(T0 arg0, T1 arg1)
         {
             InvokePersistent(new object[] { arg0, arg1 });
@@ -106,7 +103,6 @@ namespace UnityEngine.Events
         public UnityEvent() { }
         public void AddListener(UnityAction<T0, T1, T2> call) => ls.Add(call);
         public void RemoveListener(UnityAction<T0, T1, T2> call) => ls.Remove(call);
-        public void RemoveAllListeners() => ls.Clear();
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
             InvokePersistent(new object[] { arg0, arg1, arg2 });

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Collider, BoxCollider and SphereCollider (plain shapes for queries and triggers).
+// Stands in for UnityEngine.Collider and BoxCollider (plain shapes for queries and triggers).
 using UnityEngine.Internal;
 
 namespace UnityEngine
@@ -37,22 +37,6 @@ namespace UnityEngine
             };
         }
     }
-
-    public class SphereCollider : Collider
-    {
-        [SerializeField] Vector3 m_Center;
-        [SerializeField] float m_Radius = 0.5f;
-
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
-
-        internal override Shape GetShape()
-        {
-            Vector3 s = transform.lossyScale;
-            float k = Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-            return new Shape { c = transform.TransformPoint(m_Center), r = m_Radius * k };
-        }
-    }
 }
 
 namespace UnityEngine.Internal
@@ -66,21 +50,11 @@ namespace UnityEngine.Internal
         public Vector3 h;
         public float r;
 
-        /// <summary>Ray entry distance along unit d; no hit when the origin is inside.</summary>
-        public bool Ray(Vector3 o, Vector3 d, float max, out float t, out Vector3 n)
+        /// <summary>Ray entry distance along unit d into a box; no hit when the origin is inside.</summary>
+        public bool Ray(Vector3 o, Vector3 d, float max, out float t)
         {
-            t = 0; n = Vector3.zero;
+            t = 0;
             Vector3 p = o - c;
-            if (!box)
-            {
-                float b = Vector3.Dot(p, d), q = p.sqrMagnitude - r * r;
-                if (q <= 0 || b > 0) return false;
-                float disc = b * b - q;
-                if (disc < 0) return false;
-                t = -b - Mathf.Sqrt(disc);
-                n = (p + d * t).normalized;
-                return t <= max;
-            }
             float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
@@ -91,9 +65,8 @@ namespace UnityEngine.Internal
                     continue;
                 }
                 float t1 = (-hi - po) / dd, t2 = (hi - po) / dd;
-                Vector3 face = dd > 0 ? -ax[i] : ax[i];
                 if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-                if (t1 > tin) { tin = t1; n = face; }
+                if (t1 > tin) tin = t1;
                 if (t2 < tout) tout = t2;
                 if (tin > tout) return false;
             }
@@ -101,9 +74,9 @@ namespace UnityEngine.Internal
             return tin >= 0 && tin <= max;
         }
 
+        /// <summary>The point of the box nearest to q.</summary>
         public Vector3 Closest(Vector3 q)
         {
-            if (!box) return q;
             Vector3 p = q - c, res = c;
             for (int i = 0; i < 3; i++)
                 res += ax[i] * Mathf.Clamp(Vector3.Dot(p, ax[i]), -h[i], h[i]);
@@ -112,7 +85,6 @@ namespace UnityEngine.Internal
 
         public bool Overlaps(Shape o)
         {
-            if (!box && !o.box) return (c - o.c).sqrMagnitude <= (r + o.r) * (r + o.r);
             if (!o.box) return (Closest(o.c) - o.c).sqrMagnitude <= o.r * o.r;
             if (!box) return o.Overlaps(this);
             // separating axis test over both boxes' axes and their cross products

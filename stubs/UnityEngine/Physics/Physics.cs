@@ -7,8 +7,7 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        public const int DefaultRaycastLayers = ~(1 << 2); // all but Ignore Raycast
         public const int AllLayers = ~0;
 
         static List<Contact> touching = new List<Contact>();
@@ -29,12 +28,10 @@ namespace UnityEngine
             Vector3 d = direction.normalized;
             if (d == Vector3.zero) return hits.ToArray();
             foreach (Collider c in Live(layerMask))
-                if (c.GetShape().Ray(origin, d, maxDistance, out float t, out Vector3 n))
-                    hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c });
+                if (c.GetShape().Ray(origin, d, maxDistance, out float t))
+                    hits.Add(new RaycastHit { point = origin + d * t, distance = t, collider = c });
             return hits.ToArray();
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-            RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
 
         /// <summary>The nearest hit along the ray.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -47,10 +44,6 @@ namespace UnityEngine
         }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
             Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-            Raycast(origin, direction, out _, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-            Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask);
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
         {

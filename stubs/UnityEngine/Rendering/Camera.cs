@@ -5,11 +5,8 @@ namespace UnityEngine
     {
         [SerializeField] float m_FieldOfView = 60;
         [SerializeField] float m_NearClipPlane = 0.3f;
-        [SerializeField] float m_FarClipPlane = 1000;
 
         public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
-        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect => (float)Screen.width / Screen.height;
@@ -42,12 +39,6 @@ namespace UnityEngine
             float nx = position.x / pixelWidth * 2 - 1, ny = position.y / pixelHeight * 2 - 1;
             Vector3 d = transform.rotation * new Vector3(nx * TanHalf * aspect, ny * TanHalf, 1);
             return new Ray(transform.position + d * m_NearClipPlane, d);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            float nx = position.x / pixelWidth * 2 - 1, ny = position.y / pixelHeight * 2 - 1;
-            return transform.position + transform.rotation * new Vector3(nx * TanHalf * aspect * position.z, ny * TanHalf * position.z, position.z);
         }
     }
 }

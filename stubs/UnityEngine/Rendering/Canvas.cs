@@ -18,8 +18,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isRootCanvas => rootCanvas == this;
-
         /// <summary>The root canvas's local scale.</summary>
         public float scaleFactor => rootCanvas.transform.localScale.x;
     }
@@ -29,11 +27,9 @@ namespace UnityEngine
         [SerializeField] float m_Alpha = 1;
         [SerializeField] bool m_Interactable = true;
         [SerializeField] bool m_BlocksRaycasts = true;
-        [SerializeField] bool m_IgnoreParentGroups;
 
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
-        public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
     }
 }

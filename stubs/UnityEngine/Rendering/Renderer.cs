@@ -9,30 +9,14 @@ namespace UnityEngine
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
-        public Material sharedMaterial
-        {
-            get => m_Materials.Length > 0 ? m_Materials[0] : null;
-            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; else m_Materials = (Material[])m_Materials.Clone(); m_Materials[0] = value; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get => (Material[])m_Materials.Clone();
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); instanced = false; }
-        }
-
         /// <summary>This renderer's own copy of the first material (made on first access).</summary>
-        public Material material
-        {
-            get { Instance(); return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set => sharedMaterial = value;
-        }
+        public Material material { get { Instance(); return m_Materials.Length > 0 ? m_Materials[0] : null; } }
 
         /// <summary>This renderer's own copies of all materials.</summary>
         public Material[] materials
         {
             get { Instance(); return (Material[])m_Materials.Clone(); }
-            set => sharedMaterials = value;
+            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); instanced = false; }
         }
 
         void Instance()
@@ -51,10 +35,8 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         [SerializeField] float m_Time = 5;
-        [SerializeField] bool m_Emitting = true;
 
         public float time { get => m_Time; set => m_Time = value; }
-        public bool emitting { get => m_Emitting; set => m_Emitting = value; }
         /// <summary>Drops the drawn trail (nothing is kept here).</summary>
         public void Clear() { }
     }

@@ -10,11 +10,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_DecelerationRate = 0.135f;
         Vector2 m_Velocity;
 
-        public RectTransform content { get => m_Content; set => m_Content = value; }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-        public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
         public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
 
         void LateUpdate()

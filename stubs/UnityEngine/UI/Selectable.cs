@@ -8,10 +8,8 @@ namespace UnityEngine.UI
     public class Selectable : MonoBehaviour
     {
         [SerializeField] bool m_Interactable = true;
-        [SerializeField] Graphic m_TargetGraphic;
 
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
 
         /// <summary>Interactable itself and not switched off by a CanvasGroup above.</summary>
         public virtual bool IsInteractable()
@@ -22,7 +20,6 @@ namespace UnityEngine.UI
                 CanvasGroup g = t.GetComponent<CanvasGroup>();
                 if (g == null || !g.enabled) continue;
                 if (!g.interactable) return false;
-                if (g.ignoreParentGroups) break;
             }
             return true;
         }
@@ -50,20 +47,18 @@ namespace UnityEngine.UI
         [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public ToggleGroup group { get => m_Group; set { m_Group = value; if (m_IsOn && value != null) value.NotifyToggleOn(this, true); } }
+        public bool isOn { get => m_IsOn; set => Set(value); }
+        public ToggleGroup group => m_Group;
 
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-
-        void Set(bool value, bool notify)
+        void Set(bool value)
         {
             if (m_IsOn == value) return;
             bool grouped = m_Group != null && m_Group.isActiveAndEnabled && isActiveAndEnabled;
             // the last toggle on in a group that may not switch off stays on
             if (grouped && !value && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this)) return;
             m_IsOn = value;
-            if (grouped && value) m_Group.NotifyToggleOn(this, notify);
-            if (notify) onValueChanged.Invoke(m_IsOn);
+            if (grouped && value) m_Group.NotifyToggleOn(this);
+            onValueChanged.Invoke(m_IsOn);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -76,29 +71,19 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_AllowSwitchOff;
 
-        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
+        public bool allowSwitchOff => m_AllowSwitchOff;
 
         /// <summary>Switches off every other active toggle of this group.</summary>
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+        public void NotifyToggleOn(Toggle toggle)
         {
             foreach (Toggle t in Object.FindObjectsOfType<Toggle>())
-                if (t != toggle && t.group == this && t.isOn)
-                {
-                    if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-                }
+                if (t != toggle && t.group == this && t.isOn) t.isOn = false;
         }
 
         internal bool AnyOtherOn(Toggle toggle)
         {
             foreach (Toggle t in Object.FindObjectsOfType<Toggle>())
                 if (t != toggle && t.group == this && t.isOn && t.isActiveAndEnabled) return true;
-            return false;
-        }
-
-        public bool AnyTogglesOn()
-        {
-            foreach (Toggle t in Object.FindObjectsOfType<Toggle>())
-                if (t.group == this && t.isOn) return true;
             return false;
         }
     }
