@@ -20,8 +20,6 @@ namespace Default.Utils
             }
 
             value.text = price.Value.ToString();
-            // Reused elements may have been hidden by an earlier, longer list.
-            gameObject.SetActive(true);
         }
 
         /// <summary>
