@@ -65,6 +65,19 @@ public class AroundTests
     }
 
     [Fact]
+    public void J20_PoolTakesAFreeSourceWhenTheNextInTurnIsBusy()
+    {
+        Start();
+        AudioSource loop = SoundManager.Play("ButtonClick", true);
+        AudioClip clip = loop.clip;
+        for (int i = 0; i < 19; i++) SoundManager.Play(clip);
+        Host.Run("wait " + (clip.length + 0.2f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        // The looping source is next in turn; a freed one is taken instead of a new one.
+        Assert.NotSame(loop, SoundManager.Play(clip));
+        Assert.Equal(20, Pool.Count);
+    }
+
+    [Fact]
     public void J20_VolumesAreKeptInPrefsAndMusicLoops()
     {
         Start();

@@ -283,6 +283,8 @@ public class BattleTests
         Assert.False(bonus.IsReady);
 
         Battle.Put(Player, 0, -22);
+        // A respawn meanwhile does not bring them back early.
+        Enemy().TankController.Hit(100000, null);
         Battle.Wait(19);
         Assert.False(health.IsReady);
         Battle.Wait(1.5f);

@@ -192,6 +192,18 @@ public class HangarTests
     }
 
     [Fact]
+    public void J8_UpgradedEquippedCardStaysEquippedAfterRestart()
+    {
+        Open();
+        var heavy = Add(3, CardBase.CardRare.Rare, equip: true);
+        Money.Set(Money.Param.Money, 1000);
+        OpenEquipment();
+        Host.Run("tap " + Tile(heavy), "wait 0.3", "tap UpgradeButton");
+        Profile.Restart();
+        Assert.Contains(PlayerCards.Equipped, c => c.ID == 3 && c.Level == 2);
+    }
+
+    [Fact]
     public void J9_CasesBoostOpenSellAndSkip()
     {
         Open();
@@ -358,6 +370,10 @@ public class HangarTests
         Assert.Equal(0, PlayerCases.CaseCount);
         Assert.Contains("text CaseOpen/Cards/Card0/Power", Screen());
         Assert.DoesNotContain("CaseBoost/", Screen());
+        // The next running case offers the ad again.
+        Host.Run("tap CaseOpen/CloseButton", "wait 0.3");
+        Case(7200);
+        Assert.Contains("button CaseBoost/AdBoost interactable=True", Host.Run("tap Slot0", "wait 0.1", "screen"));
     }
 
     [Theory]

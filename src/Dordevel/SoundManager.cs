@@ -77,9 +77,9 @@ namespace Dordevel
 
             if (instance != null)
             {
-                // The iterator cycles through the pool; if the next source is still active, a new
-                // one is added rather than cutting off a playing sound.
-                AudioSource source = instance.Sources.next;
+                // The iterator takes the next free source; only when all are busy is a new one added
+                // rather than cutting off a playing sound.
+                AudioSource source = instance.Sources.nextInactive;
                 if (source.isActiveAndEnabled)
                 {
                     // add new sound source

@@ -48,6 +48,8 @@ namespace Game {
             collectablePlaces = this.collectableParent.GetComponentsInChildren<CollectablePlace>();
             for (int i = 0; i < collectablePlaces.Length; i++)
                 collectablePlaces[i].Init();
+
+			initialized = true;
 		}
 
 		public int GetTeamsCount()

@@ -313,6 +313,7 @@ namespace PlayerInfo {
             card.Level++;
 
             SaveCards();
+            SaveEquipped();
             OnCardsChange.Invoke(card);
             Amplitude.Instance.logEvent("card_upgrade", new Dictionary<string, object>(){{"id", card.ID}, {"rare", card.Rare}, {"level", card.Level}});
             PlayerStatistics.Add(PlayerStatistics.ParamType.CardsUpgrade, 1);

@@ -80,6 +80,7 @@ namespace Hangar.CasePanel
 
             moneyBoostPrice.Show(moneyPrice);
             moneyBoost.interactable = true;
+            adBoost.interactable = true;
 
             adBoost.gameObject.SetActive(true);
         }
