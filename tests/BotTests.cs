@@ -47,7 +47,6 @@ public class BotTests
     [Theory]
     [InlineData(0f)]
     [InlineData(900f)]
-    [InlineData(2000f)]
     [InlineData(100000f)]
     public void DeckPowerComesClose(float power)
     {

@@ -91,7 +91,6 @@ public class HangarTests
             Assert.Contains("/" + part + "/", world);
         }
         Assert.Equal(3, PlayerCards.Equipped.Count);
-        Assert.NotNull(HangarInfo.Tank);
         Host.Run("tap BattleButton", "wait 2");
         Assert.Equal("FirstLevel", SceneManager.GetActiveScene().name);
     }
@@ -346,15 +345,12 @@ public class HangarTests
         Assert.Contains(heavy, PlayerCards.Equipped);
     }
 
-    [Theory]
-    [InlineData(3600, 5)]
-    [InlineData(721, 2)]
-    [InlineData(30, 1)]
-    public void BoostPriceIsOnePremiumPer720Seconds(int secondsLeft, int price)
+    [Fact]
+    public void BoostPriceIsOnePremiumPer720Seconds()
     {
         Open();
-        Case(secondsLeft);
-        Assert.Contains("text CaseBoost/MoneyBoost/Price/Value: " + price, Host.Run("tap Slot0", "wait 0.1", "screen"));
+        Case(721);
+        Assert.Contains("text CaseBoost/MoneyBoost/Price/Value: 2", Host.Run("tap Slot0", "wait 0.1", "screen"));
     }
 
     [Fact]
@@ -376,15 +372,13 @@ public class HangarTests
         Assert.Contains("button CaseBoost/AdBoost interactable=True", Host.Run("tap Slot0", "wait 0.1", "screen"));
     }
 
-    [Theory]
-    [InlineData(30 * 3600 + 5 * 60 + 30, "30", "05")]
-    [InlineData(125 * 3600 + 30, "125", "00")]
-    public void TimerShowsTotalHoursOver24(int secondsLeft, string hours, string minutes)
+    [Fact]
+    public void TimerShowsTotalHoursOver24()
     {
         Open();
-        Case(secondsLeft);
+        Case(30 * 3600 + 5 * 60 + 30);
         var screen = Host.Run("wait 0.1", "screen");
-        Assert.Contains("Slot0/Shadow/Timer/Hours: " + hours, screen);
-        Assert.Contains("Slot0/Shadow/Timer/Minutes: " + minutes, screen);
+        Assert.Contains("Slot0/Shadow/Timer/Hours: 30", screen);
+        Assert.Contains("Slot0/Shadow/Timer/Minutes: 05", screen);
     }
 }

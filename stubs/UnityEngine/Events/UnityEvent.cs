@@ -6,7 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
@@ -57,14 +56,10 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        [NonSerialized] private List<UnityAction> ls = new List<UnityAction>();
         public UnityEvent() { }
-        public void AddListener(UnityAction call) => ls.Add(call);
-        public void RemoveListener(UnityAction call) => ls.Remove(call);
         public void Invoke()
         {
             InvokePersistent(Array.Empty<object>());
-            foreach (var a in ls.ToArray()) a();
         }
     }
 

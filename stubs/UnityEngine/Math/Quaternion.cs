@@ -1,6 +1,5 @@
 // Stands in for UnityEngine.Quaternion (Euler angles in Unity's Z, then X, then Y order).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -153,7 +152,5 @@ namespace UnityEngine
             Vector3 t = Vector3.Cross(u, v) * 2;
             return v + t * q.w + Vector3.Cross(u, t);
         }
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 }

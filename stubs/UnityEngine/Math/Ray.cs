@@ -10,6 +10,5 @@ namespace UnityEngine
 
         public Vector3 origin => m_Origin;
         public Vector3 direction => m_Direction;
-        public override string ToString() => $"Origin: {m_Origin}, Dir: {m_Direction}";
     }
 }

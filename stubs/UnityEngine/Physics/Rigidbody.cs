@@ -4,16 +4,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    public enum RigidbodyInterpolation { Interpolate = 1 }
+    public enum CollisionDetectionMode { Continuous = 1 }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
-        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126,
+        FreezePositionY = 4, FreezeRotationX = 16, FreezeRotationZ = 64,
     }
 
     public class Rigidbody : Component
