@@ -78,10 +78,7 @@ namespace Data
 
                         switch (row[0])
                         {
-                            case "ID":
-                                int id = Sheet.Int(row[1]);
-                                @case = instance.cases.FirstOrDefault(c => c.ID == id);
-                                break;
+                            case "ID": @case = GetCase(Sheet.Int(row[1])); break;
                             case "Name": if (@case != null) @case.Name = row[1]; break;
                             case "TimeToOpen": if (@case != null) @case.TimeToOpen = Sheet.Float(row[1]); break;
                             default:

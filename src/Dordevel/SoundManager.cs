@@ -134,8 +134,7 @@ namespace Dordevel
 
             // Throws if the name is not in SoundList; unlike Play(string), there is no existence
             // check here.
-            SoundList.Init();
-            instance.MusicSource.clip = SoundList.Sounds[name];
+            instance.MusicSource.clip = SoundList.GetChestId(name);
             instance.MusicSource.Play();
         }
 

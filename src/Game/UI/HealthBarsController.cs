@@ -14,7 +14,7 @@ namespace Game.UI
         [SerializeField] private EnemyHealthBar template;
 
         private TankController player;
-        private readonly List<TankController> tanks = new List<TankController>();
+        private readonly List<TankConstructor.TankObject> tanks = new List<TankConstructor.TankObject>();
         private readonly List<EnemyHealthBar> bars = new List<EnemyHealthBar>();
 
         public void Init(TankController player)
@@ -32,7 +32,7 @@ namespace Game.UI
                 bar.name = "Bar_" + tank.Name;
                 bar.Init();
                 bar.InstantHide();
-                tanks.Add(tank);
+                tanks.Add(GameInfo.Tanks[i]);
             }
             Refresh();
         }
@@ -48,8 +48,8 @@ namespace Game.UI
             List<TankConstructor.TankObject> seen = VisibilityController.GetTeamVisible(player.Team);
             for (int i = 0; i < tanks.Count; i++)
             {
-                TankController tank = tanks[i];
-                bool show = tank.IsActive && (tank.Team == player.Team || seen.Exists(t => t.TankController == tank));
+                TankController tank = tanks[i].TankController;
+                bool show = tank.IsActive && (tank.Team == player.Team || seen.Contains(tanks[i]));
                 if (show && !bars[i].Active)
                     bars[i].Show(tank, null, Data.TeamColors.GetMaterial(tank.Team).color);
                 else if (!show && bars[i].Active)
