@@ -73,18 +73,13 @@ public static class Host
                 break;
             case "hold":
                 if ((g = Find(rest)) == null) break;
-                var d = Data(Center(g));
-                Send<IPointerEnterHandler>(g, h => h.OnPointerEnter(d));
-                Send<IPointerDownHandler>(g, h => h.OnPointerDown(d));
+                Press(g, Data(Center(g)));
                 held = g;
                 TapFrame();
                 break;
             case "release":
                 if ((g = Find(rest)) == null) break;
-                var r = Data(Center(g));
-                Send<IPointerUpHandler>(g, h => h.OnPointerUp(r));
-                if (held == g) Send<IPointerClickHandler>(g, h => h.OnPointerClick(r));
-                Send<IPointerExitHandler>(g, h => h.OnPointerExit(r));
+                Lift(g, Data(Center(g)), held == g);
                 held = null;
                 Step();
                 break;
@@ -113,19 +108,28 @@ public static class Host
     static void Tap(GameObject g, Vector2 p)
     {
         var d = Data(p);
+        Press(g, d);
+        Lift(g, d, true);
+        TapFrame();
+    }
+
+    static void Press(GameObject g, PointerEventData d)
+    {
         Send<IPointerEnterHandler>(g, h => h.OnPointerEnter(d));
         Send<IPointerDownHandler>(g, h => h.OnPointerDown(d));
+    }
+
+    static void Lift(GameObject g, PointerEventData d, bool click)
+    {
         Send<IPointerUpHandler>(g, h => h.OnPointerUp(d));
-        Send<IPointerClickHandler>(g, h => h.OnPointerClick(d));
+        if (click) Send<IPointerClickHandler>(g, h => h.OnPointerClick(d));
         Send<IPointerExitHandler>(g, h => h.OnPointerExit(d));
-        TapFrame();
     }
 
     static void Drag(GameObject g, Vector2 a, Vector2 b)
     {
         var d = Data(a);
-        Send<IPointerEnterHandler>(g, h => h.OnPointerEnter(d));
-        Send<IPointerDownHandler>(g, h => h.OnPointerDown(d));
+        Press(g, d);
         TapFrame();
         Send<IBeginDragHandler>(g, h => h.OnBeginDrag(d));
         const int steps = 6;
@@ -138,8 +142,7 @@ public static class Host
             Step();
         }
         Send<IEndDragHandler>(g, h => h.OnEndDrag(d));
-        Send<IPointerUpHandler>(g, h => h.OnPointerUp(d));
-        Send<IPointerExitHandler>(g, h => h.OnPointerExit(d));
+        Lift(g, d, false);
         Step();
     }
 

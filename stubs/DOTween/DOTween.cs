@@ -38,8 +38,6 @@ namespace DG.Tweening
         internal static Vector3 LerpV3(Vector3 a, Vector3 b, float t)
             => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 
-        internal static float LerpF(float a, float b, float t) => a + (b - a) * t;
-
         /// <summary>New tweens wait for the next frame when created during an update.</summary>
         static T Register<T>(T t) where T : Tween
         {
@@ -153,7 +151,7 @@ namespace DG.Tweening
         public static Tweener Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate)
         {
             float value = from;
-            return DOTween.Make<float, FloatOptions>(null, () => value, v => { value = v; onVirtualUpdate?.Invoke(v); }, to, duration, DOTween.LerpF);
+            return DOTween.Make<float, FloatOptions>(null, () => value, v => { value = v; onVirtualUpdate?.Invoke(v); }, to, duration, Mathf.Lerp);
         }
     }
 
@@ -216,7 +214,7 @@ namespace DG.Tweening
             => DOTween.Make<Vector3, VectorOptions>(target, () => target.localScale, v => target.localScale = v, new Vector3(endValue, endValue, endValue), duration, DOTween.LerpV3);
 
         public static TweenerCore<float, float, FloatOptions> DOFade(this CanvasGroup target, float endValue, float duration)
-            => DOTween.Make<float, FloatOptions>(target, () => target.alpha, v => target.alpha = v, endValue, duration, DOTween.LerpF);
+            => DOTween.Make<float, FloatOptions>(target, () => target.alpha, v => target.alpha = v, endValue, duration, Mathf.Lerp);
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration)
             => DOTween.Make<Vector3, VectorOptions>(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, DOTween.LerpV3);

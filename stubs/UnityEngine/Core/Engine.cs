@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -71,7 +72,6 @@ namespace UnityEngine
         /// <summary>Destroys everything, DontDestroyOnLoad included, and rewinds the clock.</summary>
         internal static void Reset()
         {
-            pending.Clear();
             foreach (var g in roots.ToArray()) DestroyNow(g);
             roots.Clear(); version++; coroutines.Clear(); invokes.Clear(); pending.Clear();
             Time.Reset();
@@ -87,16 +87,14 @@ namespace UnityEngine
 
         internal const int Awake = 0, OnEnable = 1, Start = 2, Update = 3, FixedUpdate = 4, LateUpdate = 5, OnDisable = 6, OnDestroy = 7;
         static readonly string[] names = { "Awake", "OnEnable", "Start", "Update", "FixedUpdate", "LateUpdate", "OnDisable", "OnDestroy" };
-        static readonly Dictionary<Type, MethodInfo[]> table = new Dictionary<Type, MethodInfo[]>();
 
         /// <summary>Sends a lifecycle message (found once per type) to a component.</summary>
         internal static object Msg(Component c, int i)
         {
-            if (c.msgs == null && !table.TryGetValue(c.GetType(), out c.msgs))
+            if (c.msgs == null)
             {
                 c.msgs = new MethodInfo[names.Length];
                 for (int k = 0; k < names.Length; k++) c.msgs[k] = FindMethod(c.GetType(), names[k], null);
-                table[c.GetType()] = c.msgs;
             }
             return c.msgs[i] == null ? null : Call(c, c.msgs[i], null);
         }
@@ -121,20 +119,12 @@ namespace UnityEngine
         static List<Component> LiveComponents()
         {
             if (liveVersion == version) return live;
-            var l = new List<Component>();
-            foreach (var g in roots) AddLive(g, l);
             liveVersion = version;
-            return live = l;
+            return live = ActiveObjects().OfType<Component>().Where(c => c.live && !(c is Transform)).ToList();
         }
         static List<Component> live;
         static int liveVersion = -1;
         internal static int version;
-        static void AddLive(GameObject g, List<Component> l)
-        {
-            if (!g.active) return;
-            foreach (var c in g.components) if (c.live && !(c is Transform)) l.Add(c);
-            foreach (var k in g.tr.kids) AddLive(k.go, l);
-        }
 
         /// <summary>Active scene objects and their components, in hierarchy order.</summary>
         internal static IEnumerable<Object> ActiveObjects()

@@ -60,10 +60,15 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(RectTransform)) return MakeRect();
+            AddRequired(type);
+            return AddRaw(type);
+        }
+
+        internal void AddRequired(Type type)
+        {
             foreach (RequireComponent a in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in a.types)
                     if (t != null && GetComponent(t) == null) AddComponent(t);
-            return AddRaw(type);
         }
 
         internal Component AddRaw(Type type)

@@ -80,11 +80,7 @@ namespace UnityEngine
                 g = src != null ? Engine.CloneTree(src, new Dictionary<Object, Object>()) : new GameObject(pf.GetString());
                 if (e.TryGetProperty("name", out var n)) g.nm = n.GetString();
             }
-            else
-            {
-                g = new GameObject(e.GetProperty("name").GetString());
-                if (hasRect) g.MakeRect();
-            }
+            else g = new GameObject(e.GetProperty("name").GetString());
             if (parent != null) { g.tr.par = parent; parent.kids.Add(g.tr); } else ctx.roots.Add(g);
             if (e.TryGetProperty("active", out var act)) g.active = act.GetBoolean();
             if (e.TryGetProperty("layer", out var layer)) g.layer = layer.GetInt32();
@@ -103,9 +99,7 @@ namespace UnityEngine
                     added.Add(k);
                     if (c.TryGetProperty("fields", out var f)) ctx.todo.Add((k, f));
                 }
-                foreach (var k in added)
-                    foreach (RequireComponent a in k.GetType().GetCustomAttributes(typeof(RequireComponent), true))
-                        foreach (var t in a.types) if (t != null && g.GetComponent(t) == null) g.AddComponent(t);
+                foreach (var k in added) g.AddRequired(k.GetType());
             }
             if (e.TryGetProperty("children", out var ch))
                 foreach (var c in ch.EnumerateArray()) Build(c, g.tr, ctx);
@@ -151,9 +145,9 @@ namespace UnityEngine
             if (t.IsPrimitive) return System.Convert.ChangeType(j.GetDouble(), t, CultureInfo.InvariantCulture);
             if (j.ValueKind == JsonValueKind.Array)
             {
-                if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                if (t.IsArray || Serial.IsList(t))
                 {
-                    var et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+                    var et = Serial.Elem(t);
                     var items = j.EnumerateArray().Select(x => Convert(x, et, ctx, null)).ToList();
                     if (!t.IsArray) { var l = (IList)Serial.New(t); foreach (var x in items) l.Add(x); return l; }
                     var a = Array.CreateInstance(et, items.Count);
@@ -193,27 +187,21 @@ namespace UnityEngine
         {
             if (j.ValueKind == JsonValueKind.Object)
             {
-                var nm = j.TryGetProperty("name", out var n) ? n.GetString() : "";
-                if (placeholders.TryGetValue((t, nm), out var ph)) return ph;
-                var o = (Object)Serial.New(t);
-                o.nm = nm;
-                placeholders[(t, nm)] = o;
-                Apply(o, j, ctx);
+                var o = Placeholder(t, j.TryGetProperty("name", out var n) ? n.GetString() : "", out bool made);
+                if (made) Apply(o, j, ctx);
                 return o;
             }
             var s = j.GetString();
             if (s.StartsWith("res:")) return Pick(Load(s.Substring(4)), t) ?? Missing(s);
-            if (IsPlaceholder(t))
-            {
-                if (!placeholders.TryGetValue((t, s), out var ph))
-                {
-                    ph = (Object)Serial.New(t);
-                    ph.nm = s;
-                    placeholders[(t, s)] = ph;
-                }
-                return ph;
-            }
+            if (IsPlaceholder(t)) return Placeholder(t, s, out _);
             return Pick(FindPath(ctx.roots, s), t) ?? Missing(s);
+        }
+
+        static Object Placeholder(Type t, string nm, out bool made)
+        {
+            made = !placeholders.TryGetValue((t, nm), out var ph);
+            if (made) { ph = (Object)Serial.New(t); ph.nm = nm; placeholders[(t, nm)] = ph; }
+            return ph;
         }
 
         static object Missing(string s) { Debug.LogWarning("Reference not found: " + s); return null; }

@@ -18,8 +18,8 @@ namespace UnityEngine
             return RuntimeHelpers.GetUninitializedObject(t);
         }
 
-        static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-        static Type Elem(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+        internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        internal static Type Elem(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
 
         /// <summary>A [Serializable] class or struct of the game (or UnityEvent), not a Unity object.</summary>
         internal static bool IsCustom(Type t) =>

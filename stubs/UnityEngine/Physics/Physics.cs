@@ -17,7 +17,7 @@ namespace UnityEngine
         {
             var list = new List<Collider>();
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
-                if (c != null && c.enabled && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0)
+                if (c != null && c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0)
                     list.Add(c);
             return list;
         }

@@ -31,5 +31,16 @@ namespace UnityEngine
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
+
+        /// <summary>False when an enabled group on t or above fails the test.</summary>
+        internal static bool AllowAbove(Transform t, System.Func<CanvasGroup, bool> allows)
+        {
+            for (; t != null; t = t.parent)
+            {
+                CanvasGroup g = t.GetComponent<CanvasGroup>();
+                if (g != null && g.enabled && !allows(g)) return false;
+            }
+            return true;
+        }
     }
 }

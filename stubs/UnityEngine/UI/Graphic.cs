@@ -18,17 +18,8 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
 
         /// <summary>True when this active raycast target's rect holds the screen point and no CanvasGroup above blocks raycasts.</summary>
-        public virtual bool Raycast(Vector2 sp, Camera eventCamera)
-        {
-            if (!isActiveAndEnabled || !m_RaycastTarget || !Contains(sp)) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CanvasGroup g = t.GetComponent<CanvasGroup>();
-                if (g == null || !g.enabled) continue;
-                if (!g.blocksRaycasts) return false;
-            }
-            return true;
-        }
+        public virtual bool Raycast(Vector2 sp, Camera eventCamera) =>
+            isActiveAndEnabled && m_RaycastTarget && Contains(sp) && CanvasGroup.AllowAbove(transform, g => g.blocksRaycasts);
 
         internal bool Contains(Vector2 sp)
         {

@@ -12,17 +12,7 @@ namespace UnityEngine.UI
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 
         /// <summary>Interactable itself and not switched off by a CanvasGroup above.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                CanvasGroup g = t.GetComponent<CanvasGroup>();
-                if (g == null || !g.enabled) continue;
-                if (!g.interactable) return false;
-            }
-            return true;
-        }
+        public virtual bool IsInteractable() => m_Interactable && CanvasGroup.AllowAbove(transform, g => g.interactable);
     }
 
     public class Button : Selectable, IPointerClickHandler
