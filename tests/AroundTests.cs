@@ -28,15 +28,6 @@ public class AroundTests
         Host.Start(scene);
     }
 
-    static string Capture(Action a)
-    {
-        var old = Console.Out;
-        var w = new StringWriter();
-        Console.SetOut(w);
-        try { a(); } finally { Console.SetOut(old); }
-        return w.ToString();
-    }
-
     static List<AudioSource> Pool => UnityEngine.Object.FindObjectOfType<SoundManager>().Sources.list;
 
     [Fact]
@@ -44,7 +35,7 @@ public class AroundTests
     {
         Start();
         var played = new List<AudioSource>();
-        string log = Capture(() =>
+        string log = Profile.Capture(() =>
         {
             for (int i = 0; i < 12; i++) played.Add(SoundManager.Play("ButtonClick", new Vector3(i, 0, 0)));
         });
@@ -56,12 +47,12 @@ public class AroundTests
         Assert.All(played, s => Assert.True(s.isPlaying && s.spatialBlend == 1f && s.clip == clip && s.clip.name == "ButtonClick"));
         Assert.Equal(new Vector3(0, 0, 11), played[23].transform.position);
 
-        Host.Run("wait " + (clip.length + 0.2f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Battle.Wait(clip.length + 0.2f);
         Assert.All(played, s => Assert.False(s.gameObject.activeSelf));
         // Free sources are reused: the pool does not grow again.
         for (int i = 0; i < 24; i++) SoundManager.Play(clip);
         Assert.Equal(24, Pool.Count);
-        Assert.Contains("Sound Missing doesn't exist", Capture(() => Assert.Null(SoundManager.Play("Missing"))));
+        Assert.Contains("Sound Missing doesn't exist", Profile.Capture(() => Assert.Null(SoundManager.Play("Missing"))));
     }
 
     [Fact]
@@ -71,7 +62,7 @@ public class AroundTests
         AudioSource loop = SoundManager.Play("ButtonClick", true);
         AudioClip clip = loop.clip;
         for (int i = 0; i < 19; i++) SoundManager.Play(clip);
-        Host.Run("wait " + (clip.length + 0.2f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Battle.Wait(clip.length + 0.2f);
         // The looping source is next in turn; a freed one is taken instead of a new one.
         Assert.NotSame(loop, SoundManager.Play(clip));
         Assert.Equal(20, Pool.Count);
@@ -104,14 +95,14 @@ public class AroundTests
     {
         Start();
         var loader = new AnalyticsLoader();
-        string log = Capture(() =>
+        string log = Profile.Capture(() =>
         {
             loader.InitAmplitude("key-1");
             loader.InitAmplitude("key-1");
         });
         Assert.Single(Regex.Matches(log, @"\[Amplitude\] setOptOut false"));
         Assert.Single(Regex.Matches(log, @"\[Amplitude\] init key-1"));
-        Assert.Contains("[Amplitude] init key-2", Capture(() => loader.InitAmplitude("key-2")));
+        Assert.Contains("[Amplitude] init key-2", Profile.Capture(() => loader.InitAmplitude("key-2")));
     }
 
     static RectTransform Rect(string name, Transform parent, Vector2 anchor, Vector2 size)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Game;
@@ -73,9 +72,7 @@ static class Battle
         {
             if (PlayerCards.Equipped.Any(c => c.ID == id))
                 continue;
-            var card = new Card { ID = id, Rare = CardBase.CardRare.Rare };
-            PlayerCards.AddCard(card);
-            PlayerCards.EquipCard(card);
+            HangarTests.Add(id, CardBase.CardRare.Rare, equip: true);
         }
     }
 
@@ -399,11 +396,8 @@ public class BattleTests
         GameInfo.DamageTaken[Player.TankController] = 300;
         int money = Money.Get(Money.Param.Money), exp = Money.Get(Money.Param.Experience);
         var window = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("GameOverTwoTeams")).GetComponentInChildren<GameOverWindow>();
-        var log = new StringWriter();
-        TextWriter old = Console.Out;
-        Console.SetOut(log);
-        try { window.Show(); } finally { Console.SetOut(old); }
-        Assert.Contains("logEvent battle_over {state=" + state + ", kill=2, damage=450,", log.ToString());
+        string log = Profile.Capture(window.Show);
+        Assert.Contains("logEvent battle_over {state=" + state + ", kill=2, damage=450,", log);
         Assert.Equal(money + winBonus + 10 + 22, Money.Get(Money.Param.Money));
         Assert.Equal(exp + (winBonus > 0 ? 50 : 0) + 22 + 7, Money.Get(Money.Param.Experience));
         string screen = Host.Run("screen");

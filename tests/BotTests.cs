@@ -61,12 +61,10 @@ public class BotTests
         float best = Mathf.Abs(total - power);
         foreach (Card c in cards)
         {
-            CardBase.CardRare rare = c.Rare;
-            int level = c.Level;
+            int other = total - c.Power;
             foreach (var r in c.CardBase.AvailableRare)
                 for (int l = 1; l <= Card.MaxLevel; l++)
                 {
-                    int other = total - c.Power;
                     var test = new Card { ID = c.ID, Rare = r, Level = l };
                     Assert.True(Mathf.Abs(other + test.Power - power) >= best - 0.01f);
                 }

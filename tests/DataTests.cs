@@ -135,14 +135,12 @@ public class DataTests
     public void CardEquipTakeOffSellAndDuplicateRules()
     {
         Profile.Init();
-        Card chassis = new Card { ID = 3, Rare = CardBase.CardRare.Rare };
-        PlayerCards.AddCard(chassis);
+        Card chassis = HangarTests.Add(3, CardBase.CardRare.Rare);
         Assert.True(PlayerCards.EquipCard(chassis));
         Assert.Single(PlayerCards.Equipped, c => c.CardBase.Type == CardBase.CardType.Chassis);
         Assert.False(PlayerCards.PullOffCard(chassis));
 
-        var extras = new[] { 10, 11, 13, 14 }.Select(id => new Card { ID = id }).ToArray();
-        foreach (var c in extras) { PlayerCards.AddCard(c); PlayerCards.EquipCard(c); }
+        var extras = new[] { 10, 11, 13, 14 }.Select(id => HangarTests.Add(id, equip: true)).ToArray();
         Assert.Equal(extras.Skip(1), PlayerCards.Equipped.Where(c => c.CardBase.Type >= CardBase.CardType.ActionWeapon));
         Assert.True(PlayerCards.PullOffCard(extras[1]));
         Assert.False(PlayerCards.EquipCard(new Card { ID = 12 }));

@@ -26,13 +26,12 @@ public class HangarTests
     static void Open()
     {
         Profile.Fresh();
-        typeof(LevelUp).GetField("lastLevel", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
         Environment.SetEnvironmentVariable("UNITY_SEED", "4");
         Host.Start("Hangar");
         Host.Run("wait 1");
     }
 
-    static Card Add(int id, CardBase.CardRare rare = CardBase.CardRare.Common, bool equip = false)
+    internal static Card Add(int id, CardBase.CardRare rare = CardBase.CardRare.Common, bool equip = false)
     {
         var card = new Card { ID = id, Rare = rare };
         PlayerCards.AddCard(card);

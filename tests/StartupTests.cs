@@ -75,12 +75,17 @@ static class Profile
     {
         using var server = folder == null ? null : SheetServer.Server.Start(Sheet(folder));
         if (server != null) Environment.SetEnvironmentVariable("UNITY_WWW_HOST", server.Url);
+        return Capture(() => Host.Start("Start")) + Host.Run("wait 10");
+    }
+
+    /// <summary>What the action prints to stdout (not echoed).</summary>
+    public static string Capture(Action a)
+    {
         var old = Console.Out;
-        var cap = new StringWriter();
-        Console.SetOut(cap);
-        try { Host.Start("Start"); }
-        finally { Console.SetOut(old); }
-        return cap + Host.Run("wait 10");
+        var w = new StringWriter();
+        Console.SetOut(w);
+        try { a(); } finally { Console.SetOut(old); }
+        return w.ToString();
     }
 }
 
