@@ -43,6 +43,6 @@ public class CardSlot : MonoBehaviour
 
     public void Hide()
     {
-        gameObject.SetActive(true);
+        gameObject.SetActive(false);
     }
 }

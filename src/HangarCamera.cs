@@ -121,9 +121,9 @@ public class HangarCamera : MonoBehaviour, IDragHandler, IPointerDownHandler, IP
         CheckAngle();
         CollisionCheck();
 
-        // Blends the velocity toward this frame's angle per second, so the fling on release
-        // matches the drag speed.
-        _rotateVelocity = _rotateVelocity*0.5f + angle*0.5f*(1/Time.deltaTime);
+        // Blends the velocity toward this frame's angle per second, on the same unscaled time
+        // as the fling, so the fling on release matches the drag speed.
+        _rotateVelocity = _rotateVelocity*0.5f + angle*0.5f*(1/Time.unscaledDeltaTime);
         _dragged = true;
     }
 

@@ -127,18 +127,20 @@ public class AroundTests
     [InlineData(TextAnchor.MiddleLeft, FollowText.Side.Right)]
     [InlineData(TextAnchor.MiddleCenter, FollowText.Side.Right)]
     [InlineData(TextAnchor.MiddleRight, FollowText.Side.Left)]
+    [InlineData(TextAnchor.MiddleCenter, FollowText.Side.Left)]
     public void J23_FollowTextKeepsTheIconBesideTheText(TextAnchor alignment, FollowText.Side side)
     {
         Start();
         var canvas = new GameObject("Canvas").AddComponent<RectTransform>();
-        // A 300 px bar: the text spans it, the icon hangs on the bar's edge on its side.
+        // A 300 px bar: the text spans it, the icon hangs on the bar's edge on its side, or on its
+        // centre (the text's pivot) for centered text.
         RectTransform bar = Rect("Bar", canvas, new Vector2(0.5f, 0.5f), new Vector2(300, 50));
         RectTransform textRT = Rect("Text", bar, new Vector2(0, 1), new Vector2(0, 40));
         Text text = textRT.gameObject.AddComponent<Text>();
         text.text = "1234";
         text.fontSize = 20;
         text.alignment = alignment;
-        float edge = side == FollowText.Side.Right ? 0 : 1;
+        float edge = alignment == TextAnchor.MiddleCenter ? 0.5f : side == FollowText.Side.Right ? 0 : 1;
         RectTransform icon = Rect("Icon", bar, new Vector2(edge, edge), new Vector2(30, 30));
         icon.gameObject.SetActive(false);
         FollowText follow = icon.gameObject.AddComponent<FollowText>();

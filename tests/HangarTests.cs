@@ -126,6 +126,7 @@ public class HangarTests
         var mine = Add(11, equip: true);
         var heal = Add(12, CardBase.CardRare.Rare);
         var armor = Add(13);
+        var towers = new[] { Add(6, CardBase.CardRare.Epic), Add(5, CardBase.CardRare.Rare) };
         OpenEquipment();
         var screen = Screen();
         Assert.Contains("toggle EquipmentWindow/Tabs/Chassis isOn=True", screen);
@@ -138,6 +139,11 @@ public class HangarTests
         Assert.Contains("text HangarUI/TankPower/Power: " + PlayerCards.Power, screen);
         Assert.NotEqual(power, PlayerCards.Power);
         Assert.Contains("text " + Content + "Card0/Equipped: EQUIPPED", screen);
+
+        // The tower tab stands in list order, the equipped tower on top, whatever order the chassis tab left.
+        Host.Run("tap Tower", "wait 0.2");
+        var shown = Tiles().Where(t => t.gameObject.activeSelf).OrderBy(t => t.transform.GetSiblingIndex());
+        Assert.Equal(PlayerCards.Equipped.Where(c => c.CardBase.Type == CardBase.CardType.Tower).Concat(towers), shown.Select(t => t.Card));
 
         screen = Host.Run("tap Action", "screen");
         Assert.Contains("toggle EquipmentWindow/Tabs/Action isOn=True", screen);

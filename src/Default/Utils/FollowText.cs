@@ -90,8 +90,8 @@ namespace Default.Utils
                 {
                     // Centered text: moves from the text pivot to its right edge, then back by
                     // half the free space. Example: a rect 200 wide with pivot 0.5, text 80 wide
-                    // and spacing 5 gives 100+40+5 = 145 from the text's x.
-                    RT.anchoredPosition = new Vector2((textRT.rect.width * (1 - textRT.pivot.x)) + (m_TextWidth / 2f) + spacing + textRT.anchoredPosition.x,
+                    // and spacing 5 gives 100-60+5 = 45 from the text's x.
+                    RT.anchoredPosition = new Vector2((textRT.rect.width * (1 - textRT.pivot.x)) - ((textRT.rect.width - m_TextWidth) / 2f) + spacing + textRT.anchoredPosition.x,
                      RT.anchoredPosition.y);
                 }
                 if (text.alignment == TextAnchor.MiddleLeft || text.alignment == TextAnchor.LowerLeft || text.alignment == TextAnchor.UpperLeft)
@@ -114,9 +114,9 @@ namespace Default.Utils
 
                 if (text.alignment == TextAnchor.MiddleCenter || text.alignment == TextAnchor.LowerCenter || text.alignment == TextAnchor.UpperCenter)
                 {
-                    // Mirror of the right-side centered case: the text's left edge plus half the
-                    // text width, minus spacing.
-                    RT.anchoredPosition = new Vector2((textRT.rect.width * textRT.pivot.x) - (m_TextWidth / 2f) - spacing + textRT.anchoredPosition.x, RT.anchoredPosition.y);
+                    // Mirror of the right-side centered case: from the text pivot to its left
+                    // edge, then on by half the free space, minus spacing.
+                    RT.anchoredPosition = new Vector2(-(textRT.rect.width * textRT.pivot.x) + ((textRT.rect.width - m_TextWidth) / 2f) - spacing + textRT.anchoredPosition.x, RT.anchoredPosition.y);
                 }
                 if (text.alignment == TextAnchor.MiddleLeft || text.alignment == TextAnchor.LowerLeft || text.alignment == TextAnchor.UpperLeft)
                 {

@@ -38,6 +38,8 @@ namespace Hangar.CasePanel
             {
                 bottomShadow.SetActive(false);
                 speedUpButton.SetActive(false);
+                timer.Hide();
+                openText.SetActive(false);
                 icon.gameObject.SetActive(false);
                 emptyMessage.SetActive(true);
 

@@ -48,6 +48,8 @@ namespace Hangar.CasePanel
 
         public void Hide()
         {
+            // Show starts the blink loop again.
+            seporatorAnimation?.Kill();
             gameObject.SetActive(false);
         }
 
@@ -79,6 +81,11 @@ namespace Hangar.CasePanel
         private void Update()
         {
             Refresh();
+        }
+
+        private void OnDestroy()
+        {
+            seporatorAnimation?.Kill();
         }
 
         private void SeporatorAction()

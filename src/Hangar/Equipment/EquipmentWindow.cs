@@ -234,7 +234,7 @@ namespace Hangar.Equipment
                 case SortType.Rare:
                     // Descending power, then a stable descending sort by rarity. The result is
                     // rarity first, with power breaking ties.
-                    list = list.OrderBy(x => x.Power).Reverse().OrderBy(x => x.Rare).Reverse().ToList();
+                    list = list.OrderBy(x => x.Power).Reverse().OrderByDescending(x => x.Rare).ToList();
                     break;
                 case SortType.Level:
                     list = list.OrderBy(x => x.Level).Reverse().ToList();
@@ -251,11 +251,12 @@ namespace Hangar.Equipment
                 var obj = Default.Utils.Utils.GetElementOrClone(cardObjects, objIndex++);
                 obj.Show(list[i], equipped, Equip, DropCard, CardSelect, DragCardsScroll);
                 obj.transform.SetParent(cardsField);
-                // Equipped cards move to the top only on the first build after a type change, so
-                // later refreshes don't reshuffle tiles under the player.
-                if(!listRefreshed && equipped)
+                // On the first build after a type change each tile takes its list place and
+                // equipped cards move to the top, so later refreshes don't reshuffle tiles under
+                // the player.
+                if(!listRefreshed)
                 {
-                    obj.transform.SetSiblingIndex(0);
+                    obj.transform.SetSiblingIndex(equipped ? 0 : i);
                 }
             }
 
