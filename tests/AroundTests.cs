@@ -88,6 +88,12 @@ public class AroundTests
         Assert.All(Pool, s => Assert.Equal(0.3f, s.volume));
         Assert.Equal(0.6f * 0.33f, manager.MusicSource.volume, 4);
         Assert.True(manager.MusicSource.loop && manager.MusicSource.isPlaying);
+
+        // A manager placed in a scene takes the saved volumes too.
+        Start(keepPrefs: true);
+        manager = new GameObject("SoundManager").AddComponent<SoundManager>();
+        Assert.All(Pool, s => Assert.Equal(0.3f, s.volume));
+        Assert.Equal(0.6f * 0.33f, manager.MusicSource.volume, 4);
     }
 
     [Fact]
@@ -100,7 +106,8 @@ public class AroundTests
             loader.InitAmplitude("key-1");
             loader.InitAmplitude("key-1");
         });
-        Assert.Single(Regex.Matches(log, @"\[Amplitude\] setOptOut false"));
+        // The ads plugin has no consent to personalized ads, so analytics opts out.
+        Assert.Single(Regex.Matches(log, @"\[Amplitude\] setOptOut true"));
         Assert.Single(Regex.Matches(log, @"\[Amplitude\] init key-1"));
         Assert.Contains("[Amplitude] init key-2", Profile.Capture(() => loader.InitAmplitude("key-2")));
     }

@@ -143,6 +143,9 @@ public class DataTests
         var extras = new[] { 10, 11, 13, 14 }.Select(id => HangarTests.Add(id, equip: true)).ToArray();
         Assert.Equal(extras.Skip(1), PlayerCards.Equipped.Where(c => c.CardBase.Type >= CardBase.CardType.ActionWeapon));
         Assert.True(PlayerCards.PullOffCard(extras[1]));
+        // An equipped action card is not equipped twice.
+        Assert.False(PlayerCards.EquipCard(extras[3]));
+        Assert.Equal(extras.Skip(2), PlayerCards.Equipped.Where(c => c.CardBase.Type >= CardBase.CardType.ActionWeapon));
         Assert.False(PlayerCards.EquipCard(new Card { ID = 12 }));
 
         int money = Money.Get(Money.Param.Money);

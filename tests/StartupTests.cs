@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -111,15 +112,22 @@ public class StartupTests
     public void J1_SheetValuesReplaceLocalOnes()
     {
         Profile.Fresh();
-        string output = Profile.Start("Sheet");
+        // A device whose culture writes decimals with a comma reads the sheet's dots alike.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        string output;
+        try { output = Profile.Start("Sheet"); }
+        finally { CultureInfo.CurrentCulture = culture; }
 
         Assert.Equal(0, Count(output, "request error"));
         Assert.Equal("Hangar", SceneManager.GetActiveScene().name);
         Assert.Equal(150, WeaponList.GetWeapon(0).BaseDamage);
+        Assert.Equal(1.25f, WeaponList.GetWeapon(0).AimDelay);
         Assert.Equal(450, ((Weapons.Mine)WeaponList.GetActionWeapon(1)).Damage);
         Assert.Equal("chassis_scout", CardList.GetCard(0).Name);
         Assert.Same(CardList.GetCard(0), CardList.GetCard("chassis_scout"));
-        Assert.Equal("650", new Card { ID = 0 }.ValuesInfo[0].Value);
+        var health = new Card { ID = 0 }.ValuesInfo[0];
+        Assert.Equal(("650", "700.5"), (health.Value, health.NextLevelValue));
         Assert.Equal(120, new Card { ID = 1 }.Power);
         Assert.Equal(120, CardList.GetUpgradePrice(1));
         // Rows after an empty row belong to no card.
@@ -145,6 +153,21 @@ public class StartupTests
         Assert.Equal(100, WeaponList.GetWeapon(0).BaseDamage);
         Assert.Equal("chassis_light", CardList.GetCard(0).Name);
         Assert.Equal(10800, CaseList.GetCase(0).TimeToOpen);
+        Profile.Fresh();
+    }
+
+    [Fact]
+    public void J1_WeaponLookupsWorkWhileTheirTableWaitsInTheQueue()
+    {
+        Profile.Init();
+        Profile.Fresh();
+        Weapon weapon = null;
+        CaseList.LoadFromGD(() =>
+        {
+            WeaponList.LoadFromGD(null);
+            weapon = WeaponList.GetWeapon(0);
+        });
+        Assert.Equal(100, weapon.BaseDamage);
         Profile.Fresh();
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Default.Utils;
 using Weapons;
@@ -17,7 +18,7 @@ namespace Data
         private const string googleDocsUrl = "https://docs.google.com/spreadsheets/d/e/SPREADSHEET_ID/pub?gid=0&single=true&output=tsv";
 
         /// <summary>
-        /// Lazily loaded from Resources; both Init and LoadFromGD may set it, whichever runs first.
+        /// Lazily loaded from Resources by Init, which LoadFromGD also calls, whichever runs first.
         /// </summary>
         private static WeaponList instance;
         public List<Weapon> items;
@@ -57,7 +58,7 @@ namespace Data
             WeaponList.onLoadEnd = onLoadEnd;
 
             if (instance == null)
-                instance = Resources.Load<WeaponList>("WeaponList");
+                Init();
 
             GoogleDocsLoader.Load(googleDocsUrl, Parser);
         }
@@ -143,11 +144,10 @@ namespace Data
                     }
                 }
 
-                // Rejects a table older than the local config. Convert.ToSingle uses the current
-                // culture, so "1.5" may fail to parse on comma-decimal systems and the whole table
-                // is then ignored. Example: remote "2" against local "3" throws, so no values are
-                // applied.
-                if (version == null || Convert.ToSingle(version) < Convert.ToSingle(WeaponList.instance.Version))
+                // Rejects a table older than the local config. Numbers are read with a dot as the
+                // decimal separator whatever the device culture. Example: remote "2" against local
+                // "3" throws, so no values are applied.
+                if (version == null || Convert.ToSingle(version, CultureInfo.InvariantCulture) < Convert.ToSingle(WeaponList.instance.Version, CultureInfo.InvariantCulture))
                     throw new ArgumentException("version from GD is not correct");
 
                 // read table
@@ -253,33 +253,33 @@ namespace Data
                             break;
                         case "BaseDamage":
                             if (weapon != null)
-                                weapon.BaseDamage = Convert.ToSingle(row[1].Replace(',', '.'));
+                                weapon.BaseDamage = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             break;
                         case "MinScatter":
                             if (weapon != null)
-                                weapon.MinScatter = Convert.ToSingle(row[1].Replace(',', '.'));
+                                weapon.MinScatter = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             break;
                         case "MaxScatter":
                             if (weapon != null)
-                                weapon.MaxScatter = Convert.ToSingle(row[1].Replace(',', '.'));
+                                weapon.MaxScatter = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             break;
                         case "AimDelay":
                             if (weapon != null)
-                                weapon.AimDelay = Convert.ToSingle(row[1].Replace(',', '.'));
+                                weapon.AimDelay = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             break;
                         case "BaseSpeed":
                             if (weapon != null)
-                                weapon.BaseSpeed = Convert.ToSingle(row[1].Replace(',', '.'));
+                                weapon.BaseSpeed = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             break;
                         case "InvisibleDelay":
                             if (weapon != null)
-                                weapon.InvisibleDelay = Convert.ToSingle(row[1].Replace(',', '.'));
+                                weapon.InvisibleDelay = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             else if (actionWeapon != null)
-                                actionWeapon.InvisibleDelay = Convert.ToSingle(row[1].Replace(',', '.'));
+                                actionWeapon.InvisibleDelay = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             break;
                         case "UseDelay":
                             if (actionWeapon != null)
-                                actionWeapon.UseDelay = Convert.ToSingle(row[1].Replace(',', '.'));
+                                actionWeapon.UseDelay = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             break;
                         case "Health":
                             if (actionWeapon != null)
@@ -290,13 +290,13 @@ namespace Data
                                 switch (actionWeaponType)
                                 {
                                     case ActionWeapon.ActionWeaponType.Shield:
-                                        (actionWeapon as Shield).Health = Convert.ToSingle(row[1].Replace(',', '.'));
+                                        (actionWeapon as Shield).Health = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case ActionWeapon.ActionWeaponType.Mine:
-                                        (actionWeapon as Mine).Health = Convert.ToSingle(row[1].Replace(',', '.'));
+                                        (actionWeapon as Mine).Health = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case ActionWeapon.ActionWeaponType.Healspot:
-                                        (actionWeapon as HealSpot).Health = Convert.ToSingle(row[1].Replace(',', '.'));
+                                        (actionWeapon as HealSpot).Health = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                 }
                             }
@@ -307,13 +307,13 @@ namespace Data
                                 switch (actionWeaponType)
                                 {
                                     case ActionWeapon.ActionWeaponType.Shield:
-                                        (actionWeapon as Shield).Time = Convert.ToSingle(row[1].Replace(',', '.'));
+                                        (actionWeapon as Shield).Time = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case ActionWeapon.ActionWeaponType.Mine:
-                                        (actionWeapon as Mine).Time = Convert.ToSingle(row[1].Replace(',', '.'));
+                                        (actionWeapon as Mine).Time = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                     case ActionWeapon.ActionWeaponType.Healspot:
-                                        (actionWeapon as HealSpot).Time = Convert.ToSingle(row[1].Replace(',', '.'));
+                                        (actionWeapon as HealSpot).Time = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                                         break;
                                 }
                             }
@@ -322,28 +322,28 @@ namespace Data
                             if (actionWeapon != null)
                             {
                                 if (actionWeaponType == ActionWeapon.ActionWeaponType.Mine)
-                                    (actionWeapon as Mine).Damage = Convert.ToSingle(row[1].Replace(',', '.'));
+                                    (actionWeapon as Mine).Damage = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             }
                             break;
                         case "HealPerSecond":
                             if (actionWeapon != null)
                             {
                                 if (actionWeaponType == ActionWeapon.ActionWeaponType.Healspot)
-                                    (actionWeapon as HealSpot).HealPerSecond = Convert.ToSingle(row[1].Replace(',', '.'));
+                                    (actionWeapon as HealSpot).HealPerSecond = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             }
                             break;
                         case "Range":
                             if (weapon != null)
-                                weapon.Range = Convert.ToSingle(row[1].Replace(',', '.'));
+                                weapon.Range = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             else if (actionWeapon != null)
                             {
                                 if (actionWeaponType == ActionWeapon.ActionWeaponType.Healspot)
-                                    (actionWeapon as HealSpot).Range = Convert.ToSingle(row[1].Replace(',', '.'));
+                                    (actionWeapon as HealSpot).Range = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             }
                             break;
                         case "ExplosionRange":
                             if (weapon != null)
-                                weapon.ExplosionRange = Convert.ToSingle(row[1].Replace(',', '.'));
+                                weapon.ExplosionRange = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
                             break;
                     }
                 }
@@ -370,8 +370,10 @@ namespace Data
             WeaponList.instance.FillDictionaries();
             if (onLoadEnd != null)
             {
-                onLoadEnd.Invoke();
+                // Cleared before the call, so a load that the callback starts keeps its own.
+                var callback = onLoadEnd;
                 onLoadEnd = null;
+                callback.Invoke();
             }
         }
     }

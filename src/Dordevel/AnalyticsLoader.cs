@@ -10,8 +10,9 @@ namespace Dordevel {
         return;
       }
       this.amplitudeId = amplitudeId;
-      // Opt-out is set before init so it applies from the first event.
-      Amplitude.Instance.setOptOut(DordevelLocator.getPlugin().CanShowPersonalizedAds);
+      // Opt-out is set before init so it applies from the first event; without consent to
+      // personalized ads the player is not tracked.
+      Amplitude.Instance.setOptOut(!DordevelLocator.getPlugin().CanShowPersonalizedAds);
       Amplitude.Instance.logging = false;
       Amplitude.Instance.init(amplitudeId);
       Debug.Log("Init amplitude " + amplitudeId);

@@ -20,10 +20,6 @@ namespace Dordevel
 
         private void Awake()
         {
-            // Called before the pool exists, so the volume setters inside find no sources yet;
-            // SetSoundLevel reads Sources as null and does nothing.
-            GenerateManager();
-
             MusicSource = new GameObject("MusicSource").AddComponent<AudioSource>();
             MusicSource.transform.parent = transform;
             MusicSource.playOnAwake = false;
@@ -41,6 +37,9 @@ namespace Dordevel
                 source.maxDistance = 1000f;
                 Sources.list.Add(source);
             }
+
+            // Called once the music source and pool exist, so the saved volumes reach them.
+            GenerateManager();
 
             DontDestroyOnLoad(gameObject);
         }

@@ -73,7 +73,7 @@ namespace PlayerInfo
                 SavePrefs.SetInt(PREFS_NAME + Param.PremiumMoney, 10);
             }
 
-            if (!SavePrefs.HasKey(PREFS_NAME + Param.PremiumMoney)) {
+            if (!SavePrefs.HasKey(PREFS_NAME + Param.Experience)) {
                 SavePrefs.SetInt(PREFS_NAME + Param.Experience, 0);
             }
         }

@@ -196,7 +196,10 @@ namespace PlayerInfo {
                 return true;
             }
 
-            // Action and passive cards share up to three slots.
+            // Action and passive cards share up to three slots; one already equipped keeps its
+            // slot.
+            if (Equipped.Contains(card)) return false;
+
             int actionsCount = 0;
             Card firstAction = null;
             for (int i = 0; i < Equipped.Count; i++)

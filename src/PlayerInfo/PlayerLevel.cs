@@ -80,8 +80,8 @@ namespace PlayerInfo
         {
             get
             {
-                // Uses the cached expToThisLevel, so reading Level first makes sure the cache has
-                // been filled.
+                // Uses the cached expToThisLevel, filled here when Level has not been read yet.
+                if (level < 1) Recalc();
                 return Money.Get(Money.Param.Experience) - expToThisLevel;
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Default.Utils
@@ -96,6 +97,7 @@ namespace Default.Utils
             {
             }
 
+            request.Dispose();
             Next();
         }
 
@@ -140,7 +142,7 @@ namespace Default.Utils
                 if (string.IsNullOrEmpty(row[j]) || row[j] == '\r'.ToString())
                     list.Add(0f);
                 else
-                    list.Add(Convert.ToSingle(row[j].Replace(',', '.')));
+                    list.Add(Convert.ToSingle(row[j].Replace(',', '.'), CultureInfo.InvariantCulture));
             }
 
             // Trailing zeros are trimmed, including real zeros at the end; for example, 1,0,2,0,0
