@@ -10,6 +10,8 @@ public class Explosion : MonoBehaviour
     Transform followTarget;
     /// <summary>Время затухания</summary>
     [SerializeField] float hideDelay = 2;
+    /// <summary>Отложенное скрытие</summary>
+    Tween hideTween;
 
     /// <summary>Вывести взрыв в визуальное поле</summary>
     public virtual void Show(Vector3 position)
@@ -18,9 +20,10 @@ public class Explosion : MonoBehaviour
         followTarget = null;
         SoundManager.Play(sounds, position);
         gameObject.SetActive(true);
-        // The hide is timed by DOTween, so a pooled explosion shown again before the delay ends
-        // will also be hidden by the earlier call.
-        DOVirtual.DelayedCall(hideDelay, Hide);
+        // The hide is timed by DOTween; a pooled explosion shown again before the delay ends drops
+        // the earlier call, so only the latest delay hides it.
+        hideTween?.Kill();
+        hideTween = DOVirtual.DelayedCall(hideDelay, Hide);
     }
 
     /// <summary>Вывести взрыв в визуальное поле</summary>
@@ -38,7 +41,7 @@ public class Explosion : MonoBehaviour
     {
         // Guards against the delayed call firing after the object has been destroyed by a scene
         // unload.
-        if(gameObject != null)
+        if(this != null)
         gameObject.SetActive(false);
     }
 

@@ -186,14 +186,17 @@ public class BattleTests
         Assert.Equal(health, Player.TankController.Health);
         Assert.True(shield.HealthAmount < 1);
 
-        // Mine two units behind takes the enemy driving over it.
+        // Mine two units behind takes the enemy driving over it, and only that one of two arriving together.
         Host.Run("tap ButtonsField/Panel/Action2", "wait 0.1");
         MineObject mine = UnityEngine.Object.FindObjectOfType<MineObject>();
         Assert.NotNull(mine);
-        float enemyHealth = enemy.TankController.Health;
+        TankObject other = Enemy(1);
+        float enemyHealth = enemy.TankController.Health, otherHealth = other.TankController.Health;
         Battle.Put(enemy, mine.transform.position.x, mine.transform.position.z);
+        Battle.Put(other, mine.transform.position.x, mine.transform.position.z);
         Battle.Wait(0.2f);
         Assert.Equal(enemyHealth - 300, enemy.TankController.Health, 1);
+        Assert.Equal(otherHealth, other.TankController.Health, 1);
         Assert.True(mine == null);
 
         // Heal spot under the damaged player heals 50 per second.
@@ -203,6 +206,18 @@ public class BattleTests
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<HealSpotObject>());
         Assert.InRange(Player.TankController.Health - health, 80, 105);
         Assert.Equal(3, GameInfo.SkillsUsed[Player.TankController]);
+    }
+
+    // J14: the shotgun's pellets spread by the scatter, each on its own path.
+    [Fact]
+    public void ShotgunPelletsSpread()
+    {
+        Battle.Start(setup: () => HangarTests.Add(7, equip: true));
+        Battle.Hold();
+        Player.WeaponController.ShootWeapon();
+        var pellets = UnityEngine.Object.FindObjectsOfType<BulletBase>().Where(b => b.IsActive).ToList();
+        Assert.Equal(5, pellets.Count);
+        Assert.Equal(5, pellets.Select(b => b.transform.forward).Distinct().Count());
     }
 
     // J16: auto-target picks the nearest visible enemy, a tap selects another, the marker follows the scatter.
@@ -323,11 +338,13 @@ public class BattleTests
     }
 
     // Damage is full to half range, then falls linearly; past the range it is 0, not negative.
+    // A slow bullet fired just after the round starts still hits: the start's pending trail hides do not end its flight.
     [Theory]
     [InlineData(100, 30, 10)]
     [InlineData(100, 75, 5)]
     [InlineData(10, 15, 0)]
-    public void BulletDamageFallsOffPastHalfRange(float range, float faceDistance, float expected)
+    [InlineData(100, 30, 10, 40)]
+    public void BulletDamageFallsOffPastHalfRange(float range, float faceDistance, float expected, float speed = 1000)
     {
         Battle.Start();
         TankObject enemy = Enemy();
@@ -335,8 +352,8 @@ public class BattleTests
         float half = enemy.GetComponentsInChildren<BoxCollider>().First(c => c.gameObject.layer == 10).size.z / 2;
         Battle.Put(enemy, 0, -60 + faceDistance + half);
         float health = enemy.TankController.Health;
-        BulletController.Launch(BulletController.BulletsType.Bullet, new Vector3(0, 1, -60), new Vector3(0, 1, 0), 10, 0, 1000, range);
-        Battle.Wait(0.3f);
+        BulletController.Launch(BulletController.BulletsType.Bullet, new Vector3(0, 1, -60), new Vector3(0, 1, 0), 10, 0, speed, range);
+        Battle.Wait(0.3f + faceDistance / speed);
         Assert.Equal(expected, health - enemy.TankController.Health, 2);
     }
 

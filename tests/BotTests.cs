@@ -114,6 +114,11 @@ public class BotTests
         Assert.True(GameInfo.DamageTaken[Battle.Player.TankController] > 0);
         Assert.True(GameInfo.DamageDone[bot.TankController] > 0);
         Assert.True((bot.transform.position - Battle.Player.transform.position).magnitude < bot.Weapon.Range);
+
+        // Around a target both rings give points, even where the big ring has more in range.
+        StaticNavigation nav = Object.FindObjectOfType<MapInfo>().Navigation;
+        var round = Enumerable.Range(0, 10).Select(i => nav.GetRound(Vector3.zero, 0, 17, Vector3.forward)).ToList();
+        Assert.Contains(round, p => nav.RoundSmall.Points.Contains(p));
     }
 
     // Builds a lone bot with shield, mine and heal-spot cards facing the player.

@@ -41,6 +41,8 @@ namespace Game
 
         /// <summary>Флаг активности пули</summary>
         public bool IsActive { get; protected set; } = false;
+        /// <summary>Отложенное скрытие шлейфа</summary>
+        Tween hideTrailTween;
 
         /// <summary>Функция инициализации пули</summary>
         public virtual void Init(BulletController bulletController, Transform particlesContainer)
@@ -86,7 +88,7 @@ namespace Game
             gameObject.SetActive(false);
             // The bullet stays marked active until the trail has faded for twice its lifetime, so
             // the pool will not reuse it while the old trail is still visible.
-            DOVirtual.DelayedCall(trail.time * 2, HideTrail);
+            hideTrailTween = DOVirtual.DelayedCall(trail.time * 2, HideTrail);
         }
 
         /// <summary>Функция для исключительно визуального скрытия шлейфа пули</summary>
@@ -123,9 +125,10 @@ namespace Game
         /// <summary>Функция инициализации полета пули</summary>
         protected virtual void LaunchInit(Vector3 startPos, float damage, int senderTeam, float speed, float range, DestroyableObject sender = null)
         {
-            // Cancels a pending five-second Hide from the previous launch of this pooled bullet,
-            // so it cannot cut the new flight short.
+            // Cancels a pending five-second Hide and a pending HideTrail from earlier uses of this
+            // pooled bullet, so they cannot cut the new flight short.
             CancelInvoke();
+            hideTrailTween?.Kill();
 
             IsActive = true;
             this.sender = sender;

@@ -25,10 +25,6 @@ namespace Game {
 		public static TankObject PlayerTank;
 		public static float RespDelay = 5;
 
-		/// <summary>
-		/// Shots, Hits and SkillsUsed are not cleared here, so a tank added again after Reset
-		/// throws on the duplicate key in AddTank.
-		/// </summary>
 		public static void Reset()
 		{
 			Tanks.Clear();
@@ -36,6 +32,9 @@ namespace Game {
 			Deaths.Clear();
 			DamageDone.Clear();
 			DamageTaken.Clear();
+			Shots.Clear();
+			Hits.Clear();
+			SkillsUsed.Clear();
 			TeamKills.Clear();
 		}
 

@@ -55,10 +55,11 @@ namespace Game {
 		{
 			if (IsActive)
 			{
-				// Healing scales with frame time: 10 per second over a 0.02 s frame heals 0.2.
+				// Healing scales with frame time: 10 per second over a 0.02 s frame heals 0.2. A target
+				// listed once per collider inside is healed once, at its first place in the list.
 				for (int i = 0; i < healTargets.Count; i++)
 				{
-					if (healTargets[i].IsActive)
+					if (healTargets[i].IsActive && healTargets.IndexOf(healTargets[i]) == i)
 						healTargets[i].Heal(healPerSecond * Time.deltaTime, sender.TankController, false);
 				}
 			}
@@ -85,8 +86,8 @@ namespace Game {
 				if (doc != null)
 					target = doc.Object;
 			}
-			// Only the zone's own team is collected; one tank with two colliders is listed twice
-			// and heals twice as fast.
+			// Only the zone's own team is collected; one tank with two colliders is listed twice,
+			// once per collider, so leaving with one of them keeps it listed.
 			if (target != null && target.Team == Team)
 				healTargets.Add(target);
 		}

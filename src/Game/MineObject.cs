@@ -65,8 +65,9 @@ namespace Game {
 				if (doc != null)
 					target = doc.Object;
 			}
-			// Allies pass over harmlessly. Die receives the victim, not the sender, as the killer.
-			if (target != null && target.Team != Team)
+			// Allies pass over harmlessly, and a mine that has gone off takes no one else. Die
+			// receives the victim, not the sender, as the killer.
+			if (IsActive && target != null && target.Team != Team)
 			{
 				target.Hit(damage, sender.TankController);
 				ExplosionController.Show(explosionType, transform.position);

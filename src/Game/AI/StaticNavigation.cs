@@ -24,21 +24,23 @@ namespace Game.AI {
         /// </summary>
         public Vector3 GetRound(Vector3 from, float minDist, float maxDist, Vector3 forward, float recomendedDot = 1f)
         {
-            var big = NearestPoints(from, RoundBig, minDist, maxDist, forward);
-            var small = NearestPoints(from, RoundSmall, minDist, maxDist, forward);
+            var big = NearestPoints(from, RoundBig, minDist, maxDist, forward, recomendedDot);
+            var small = NearestPoints(from, RoundSmall, minDist, maxDist, forward, recomendedDot);
 
             var count = Mathf.Max(big.Count, small.Count);
             
             for (int i = 0; i < count; i++)
             {
-                if (small.Count < count)
+                // A rank that only one list has is checked alone: the shorter list takes the
+                // other's candidate, so both paths below lead to the same point.
+                if (small.Count <= i)
                 {
-                    return big[i].Value;
+                    small.Add(big[i]);
                 }
 
-                if (big.Count < count)
+                if (big.Count <= i)
                 {
-                    return small[i].Value;
+                    big.Add(small[i]);
                 }
                 
                 // The agent position is snapped onto the NavMesh within 2 units. If that fails,
@@ -82,7 +84,7 @@ namespace Game.AI {
         /// </summary>
         public Vector3 GetFreePoint(Vector3 from, float minDist, float maxDist, Vector3 forward, float recomendedDot = 1f)
         {
-            var points = NearestPoints(from, new EnemyRespPoint[] {RoundBig, RoundSmall, OtherPoints}, minDist, maxDist, forward);
+            var points = NearestPoints(from, new EnemyRespPoint[] {RoundBig, RoundSmall, OtherPoints}, minDist, maxDist, forward, recomendedDot);
 
             for (int i = 0; i < points.Count; i++)
             {

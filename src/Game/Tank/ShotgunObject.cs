@@ -8,11 +8,12 @@ namespace Game.Tank
 
         public override void Shoot(float damage, int team, float speed, float range, float scatter, DestroyableObject sender)
         {
-            // The spread offset is zero, so every pellet flies to the same point one unit ahead of
-            // the shoot point, kept at muzzle height.
+            // Each pellet aims one unit ahead of the shoot point, kept at muzzle height, and veers
+            // sideways by a random share of the scatter, so at full range it lands within scatter
+            // units either side of the aim line.
             for (int i = 0; i < bulletsCount; i++)
             {
-                float v = 0f;
+                float v = Random.Range(-scatter, scatter) / range;
                 Vector3 target = ShootPoint.position + ShootPoint.forward + sender.transform.right * v;
                 target.y = ShootPoint.position.y;
                 // Damage is split evenly between the pellets; a bulletsCount of zero fires no

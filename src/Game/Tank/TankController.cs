@@ -91,9 +91,9 @@ namespace Game.Tank
 
         void OnTriggerExit(Collider other)
         {
-            // Leaving any hiding-zone-layer collider clears the stored zone, even if the tank is
-            // still inside another overlapping one.
-            if (other.gameObject.layer == 9 || hideCollider == other)
+            // Only leaving the stored zone clears it, so leaving another overlapping zone keeps the
+            // tank hidden.
+            if (hideCollider == other)
                 hideCollider = null;
         }
         public override void Hit(float damage, DestroyableObject from)

@@ -47,8 +47,7 @@ namespace Game.UI
                 showSequence.Kill();
             
             showSequence = DOTween.Sequence();
-            // Fade-out uses showSpeed as well; hideSpeed is not used here.
-            showSequence.Append(canvasGroup.DOFade(0f, canvasGroup.alpha * showSpeed));
+            showSequence.Append(canvasGroup.DOFade(0f, canvasGroup.alpha * hideSpeed));
             showSequence.onComplete = () => gameObject.SetActive(false);
             showSequence.SetUpdate(true);
         }

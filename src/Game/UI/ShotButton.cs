@@ -65,7 +65,7 @@ namespace Game.UI
                 shadow.fillAmount = shadowFillStart + shadowFillDelta * (1f - delay);
             }
 
-            if (delay <= 0f && IsPressed)
+            if (delay <= 0f && IsPressed && Interactable)
             {
                 shoot();
             }
