@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using Default.Utils;
 using Weapons;
@@ -144,10 +143,10 @@ namespace Data
                     }
                 }
 
-                // Rejects a table older than the local config. Numbers are read with a dot as the
-                // decimal separator whatever the device culture. Example: remote "2" against local
-                // "3" throws, so no values are applied.
-                if (version == null || Convert.ToSingle(version, CultureInfo.InvariantCulture) < Convert.ToSingle(WeaponList.instance.Version, CultureInfo.InvariantCulture))
+                // Rejects a table older than the local config. Numbers are read by Sheet.Float,
+                // whatever the device culture. Example: remote "2" against local "3" throws, so no
+                // values are applied.
+                if (version == null || Sheet.Float(version) < Sheet.Float(WeaponList.instance.Version))
                     throw new ArgumentException("version from GD is not correct");
 
                 // read table
@@ -253,33 +252,33 @@ namespace Data
                             break;
                         case "BaseDamage":
                             if (weapon != null)
-                                weapon.BaseDamage = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                weapon.BaseDamage = Sheet.Float(row[1]);
                             break;
                         case "MinScatter":
                             if (weapon != null)
-                                weapon.MinScatter = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                weapon.MinScatter = Sheet.Float(row[1]);
                             break;
                         case "MaxScatter":
                             if (weapon != null)
-                                weapon.MaxScatter = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                weapon.MaxScatter = Sheet.Float(row[1]);
                             break;
                         case "AimDelay":
                             if (weapon != null)
-                                weapon.AimDelay = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                weapon.AimDelay = Sheet.Float(row[1]);
                             break;
                         case "BaseSpeed":
                             if (weapon != null)
-                                weapon.BaseSpeed = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                weapon.BaseSpeed = Sheet.Float(row[1]);
                             break;
                         case "InvisibleDelay":
                             if (weapon != null)
-                                weapon.InvisibleDelay = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                weapon.InvisibleDelay = Sheet.Float(row[1]);
                             else if (actionWeapon != null)
-                                actionWeapon.InvisibleDelay = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                actionWeapon.InvisibleDelay = Sheet.Float(row[1]);
                             break;
                         case "UseDelay":
                             if (actionWeapon != null)
-                                actionWeapon.UseDelay = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                actionWeapon.UseDelay = Sheet.Float(row[1]);
                             break;
                         case "Health":
                             if (actionWeapon != null)
@@ -290,13 +289,13 @@ namespace Data
                                 switch (actionWeaponType)
                                 {
                                     case ActionWeapon.ActionWeaponType.Shield:
-                                        (actionWeapon as Shield).Health = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                        (actionWeapon as Shield).Health = Sheet.Float(row[1]);
                                         break;
                                     case ActionWeapon.ActionWeaponType.Mine:
-                                        (actionWeapon as Mine).Health = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                        (actionWeapon as Mine).Health = Sheet.Float(row[1]);
                                         break;
                                     case ActionWeapon.ActionWeaponType.Healspot:
-                                        (actionWeapon as HealSpot).Health = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                        (actionWeapon as HealSpot).Health = Sheet.Float(row[1]);
                                         break;
                                 }
                             }
@@ -307,13 +306,13 @@ namespace Data
                                 switch (actionWeaponType)
                                 {
                                     case ActionWeapon.ActionWeaponType.Shield:
-                                        (actionWeapon as Shield).Time = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                        (actionWeapon as Shield).Time = Sheet.Float(row[1]);
                                         break;
                                     case ActionWeapon.ActionWeaponType.Mine:
-                                        (actionWeapon as Mine).Time = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                        (actionWeapon as Mine).Time = Sheet.Float(row[1]);
                                         break;
                                     case ActionWeapon.ActionWeaponType.Healspot:
-                                        (actionWeapon as HealSpot).Time = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                        (actionWeapon as HealSpot).Time = Sheet.Float(row[1]);
                                         break;
                                 }
                             }
@@ -322,28 +321,28 @@ namespace Data
                             if (actionWeapon != null)
                             {
                                 if (actionWeaponType == ActionWeapon.ActionWeaponType.Mine)
-                                    (actionWeapon as Mine).Damage = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                    (actionWeapon as Mine).Damage = Sheet.Float(row[1]);
                             }
                             break;
                         case "HealPerSecond":
                             if (actionWeapon != null)
                             {
                                 if (actionWeaponType == ActionWeapon.ActionWeaponType.Healspot)
-                                    (actionWeapon as HealSpot).HealPerSecond = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                    (actionWeapon as HealSpot).HealPerSecond = Sheet.Float(row[1]);
                             }
                             break;
                         case "Range":
                             if (weapon != null)
-                                weapon.Range = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                weapon.Range = Sheet.Float(row[1]);
                             else if (actionWeapon != null)
                             {
                                 if (actionWeaponType == ActionWeapon.ActionWeaponType.Healspot)
-                                    (actionWeapon as HealSpot).Range = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                    (actionWeapon as HealSpot).Range = Sheet.Float(row[1]);
                             }
                             break;
                         case "ExplosionRange":
                             if (weapon != null)
-                                weapon.ExplosionRange = Convert.ToSingle(row[1].Replace(',', '.'), CultureInfo.InvariantCulture);
+                                weapon.ExplosionRange = Sheet.Float(row[1]);
                             break;
                     }
                 }
