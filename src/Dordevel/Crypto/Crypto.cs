@@ -73,22 +73,22 @@ namespace Dordevel.Crypto
                 case Tag.Bytes: return r.ReadBytes(r.ReadInt32());
                 case Tag.Strings:
                 {
-                    var a = new string[r.ReadInt32()];
-                    for (int i = 0; i < a.Length; i++) a[i] = (string)Read(r);
-                    return a;
+                    var strings = new string[r.ReadInt32()];
+                    for (int i = 0; i < strings.Length; i++) strings[i] = (string)Read(r);
+                    return strings;
                 }
                 case Tag.Ints:
                 {
-                    var a = new int[r.ReadInt32()];
-                    for (int i = 0; i < a.Length; i++) a[i] = r.ReadInt32();
-                    return a;
+                    var ints = new int[r.ReadInt32()];
+                    for (int i = 0; i < ints.Length; i++) ints[i] = r.ReadInt32();
+                    return ints;
                 }
                 case Tag.Dictionary:
                 {
                     int count = r.ReadInt32();
-                    var d = new Dictionary<string, object>(count);
-                    for (int i = 0; i < count; i++) { string k = r.ReadString(); d[k] = Read(r); }
-                    return d;
+                    var dictionary = new Dictionary<string, object>(count);
+                    for (int i = 0; i < count; i++) { string k = r.ReadString(); dictionary[k] = Read(r); }
+                    return dictionary;
                 }
                 default: throw new InvalidDataException("Unknown tag " + tag);
             }
