@@ -149,8 +149,7 @@ namespace Game.UI
             // bar is anchored at the bottom-left corner.
             float widthDivider = screenPosition.x / _canvasTransform.localScale.x;
             float heightDivider = screenPosition.y / _canvasTransform.localScale.y;
-            var height = new Vector2(widthDivider, heightDivider);
-            return height;
+            return new Vector2(widthDivider, heightDivider);
         }
     }
 }
