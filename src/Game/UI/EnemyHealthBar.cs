@@ -147,9 +147,9 @@ namespace Game.UI
 
             // Dividing by the canvas scale turns screen pixels into canvas units; this assumes the
             // bar is anchored at the bottom-left corner.
-            float widthDivider = screenPosition.x / _canvasTransform.localScale.x;
-            float heightDivider = screenPosition.y / _canvasTransform.localScale.y;
-            return new Vector2(widthDivider, heightDivider);
+            float canvasX = screenPosition.x / _canvasTransform.localScale.x;
+            float canvasY = screenPosition.y / _canvasTransform.localScale.y;
+            return new Vector2(canvasX, canvasY);
         }
     }
 }
