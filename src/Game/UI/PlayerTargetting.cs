@@ -142,7 +142,7 @@ namespace Game.UI
                 var collection = VisibilityController.GetTeamVisible(tank.TankController.Team);
                 if (collection.Count > 0)
                 {
-                    float target = 10000f;
+                    float bestScore = 10000f;
                     int targetIndex = -1;
                     for (int i = 0; i < collection.Count; i++)
                     {
@@ -158,10 +158,10 @@ namespace Game.UI
                         // Score is distance times (2 - cos of angle to current aim): a target
                         // straight ahead counts at its distance, one directly behind at three
                         // times. The lowest score wins.
-                        float p = dist * (2f - Vector3.Dot(deltaPos.normalized, aimer.normalized));
-                        if (p < target)
+                        float score = dist * (2f - Vector3.Dot(deltaPos.normalized, aimer.normalized));
+                        if (score < bestScore)
                         {
-                            target = p;
+                            bestScore = score;
                             targetIndex = i;
                         }
                     }
