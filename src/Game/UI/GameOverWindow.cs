@@ -51,13 +51,11 @@ namespace Game.UI
             Init();
             base.Show();
 
-            // "winTeam" is only the player's team; whether it actually won is decided by the kill
-            // comparison below.
-            int winTeam = GameInfo.PlayerTank.TankController.Team;
-            int loseTeam = winTeam == (int)Team.Blue ? (int)Team.Red : (int)Team.Blue;
+            int playerTeam = GameInfo.PlayerTank.TankController.Team;
+            int enemyTeam = playerTeam == (int)Team.Blue ? (int)Team.Red : (int)Team.Blue;
             // A draw counts as a loss here, so a tie shows the lose title and grants no win bonus
             // or case, while analytics reports it as "draw".
-            bool winner = GameInfo.TeamKills[winTeam] > GameInfo.TeamKills[loseTeam];
+            bool winner = GameInfo.TeamKills[playerTeam] > GameInfo.TeamKills[enemyTeam];
             winTitle.gameObject.SetActive(winner);
             loseTitle.gameObject.SetActive(!winner);
 
