@@ -38,13 +38,13 @@ namespace Game.UI
             maingunButton.Init(weaponController.GetWeaponDelay, weaponController.ShootWeapon, weaponController.GetWeapon().ButtonIcon);
             for (int i = 0; i < actionButtons.Length; i++)
             {
-                ActionWeapon w = weaponController.GetActionWeapon(i);
-                if (w != null)
+                ActionWeapon actionWeapon = weaponController.GetActionWeapon(i);
+                if (actionWeapon != null)
                 {
                     // Copying the index keeps each lambda bound to its own slot and not to the
                     // last value of the loop variable.
                     int index = i;
-                    actionButtons[i].Init(() => weaponController.GetActionWeaponDelay(index), () => weaponController.UseAction(index), w.ButtonIcon);
+                    actionButtons[i].Init(() => weaponController.GetActionWeaponDelay(index), () => weaponController.UseAction(index), actionWeapon.ButtonIcon);
                 }
                 else
                 {
