@@ -48,7 +48,7 @@ namespace Game.UI
             shadowFillDelta = shadowFillEnd - shadowFillStart;
             initialized = true;
 
-            this.gameObject.SetActive(true);
+            gameObject.SetActive(true);
         }
 
         void FixedUpdate()
@@ -90,7 +90,7 @@ namespace Game.UI
 
         public void Hide()
         {
-            this.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
 
         /// <summary>
