@@ -50,7 +50,7 @@ namespace Game.Tank
 				initialized = true;
 			}
 			// Without this, the jump from spawn would count as movement and fill up the scatter.
-			lastTankPosition = tank.transform.position; //Fix aim scatter from start
+			lastTankPosition = tank.transform.position;
 		}
 
 		void Update()
