@@ -45,7 +45,7 @@ namespace Game {
 					respPoints[i][j] = team.GetChild(j);
 			}
 
-            collectablePlaces = this.collectableParent.GetComponentsInChildren<CollectablePlace>();
+            collectablePlaces = collectableParent.GetComponentsInChildren<CollectablePlace>();
             for (int i = 0; i < collectablePlaces.Length; i++)
                 collectablePlaces[i].Init();
 

@@ -14,7 +14,7 @@ namespace Game.Tank
 		/// </summary>
 		public void Init(int teamId = 0)
 		{
-			this.renderers = GetComponentsInChildren<Renderer>();
+			renderers = GetComponentsInChildren<Renderer>();
 			visible = true;
 		}
 
@@ -22,7 +22,7 @@ namespace Game.Tank
 		{
 			// The visible flag makes repeated Show or Hide calls cost nothing.
 			if (visible) return;
-			for (int i = 0; i < this.renderers.Length; i++)
+			for (int i = 0; i < renderers.Length; i++)
 			{
 				renderers[i].enabled = true;
 			}
@@ -32,7 +32,7 @@ namespace Game.Tank
 		public void Hide()
 		{
 			if (!visible) return;
-			for (int i = 0; i < this.renderers.Length; i++)
+			for (int i = 0; i < renderers.Length; i++)
 			{
 				renderers[i].enabled = false;
 			}
