@@ -150,7 +150,7 @@ namespace Game
                     {
                         DestroyableObjectCollider col = hits[i].gameObject.GetComponent<DestroyableObjectCollider>();
                         if (col != null)
-                            obj = (col).Object;
+                            obj = col.Object;
                     }
                     // Skips the shooter and allied objects on layer 12, so a tank does not hit
                     // itself or its own team's objects at the muzzle.
@@ -225,7 +225,7 @@ namespace Game
                     {
                         DestroyableObjectCollider col = hits[i].collider.gameObject.GetComponent<DestroyableObjectCollider>();
                         if (col != null)
-                            obj = (col).Object;
+                            obj = col.Object;
                     }
                     if (obj != null && (obj == sender || (obj.gameObject.layer == 12 && obj.Team == senderTeam)))
                         continue;
