@@ -26,8 +26,7 @@ namespace Game {
 		/// </summary>
 		protected virtual TankObject CheckCollider(Collider collider)
 		{
-			TankObject tank = null;
-			tank = collider.GetComponent<TankObject>();
+			TankObject tank = collider.GetComponent<TankObject>();
 			if (tank != null)
 				return tank;
 
