@@ -30,7 +30,7 @@ namespace Game.Tank
 			// plane, even with gravity on.
 			rigidbody.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ | RigidbodyConstraints.FreezePositionY;
 
-			wheelsExist = !(tank.ChassisObject.Wheels == null);
+			wheelsExist = tank.ChassisObject.Wheels != null;
 		}
 
 		public void Move(Vector3 delta) {
