@@ -69,17 +69,17 @@ namespace Game
             // bullet.
             if (items == null || !items.ContainsKey(type))
                 return null;
-            var part = items[type].nextInactive;
-            part.Launch(startPos, targetPos, damage, senderTeam, speed, range, sender);
-            return part;
+            var bullet = items[type].nextInactive;
+            bullet.Launch(startPos, targetPos, damage, senderTeam, speed, range, sender);
+            return bullet;
         }
         public static BulletBase Launch(BulletsType type, Vector3 startPos, DestroyableObject target, float damage, int senderTeam, float speed, float range, DestroyableObject sender = null)
         {
             if (items == null || !items.ContainsKey(type))
                 return null;
-            var part = items[type].nextInactive;
-            part.Launch(startPos, target, damage, senderTeam, speed, range, sender);
-            return part;
+            var bullet = items[type].nextInactive;
+            bullet.Launch(startPos, target, damage, senderTeam, speed, range, sender);
+            return bullet;
         }
 
         void OnDestroy()
