@@ -63,17 +63,17 @@ namespace Game {
 					power = 0;
 				if (power > 2)
 					power = 2;
-				List<int> cardsProc = new List<int> {
+				List<int> cardIds = new List<int> {
 					new int[] { 0, 3, 4 }[Random.Range(0, 3)],
 					new int[] { 1, 5, 6 }[Random.Range(0, 3)],
 					new int[] { 2, 7, 9 }[Random.Range(0, 3)] };
 				// Cards beyond the first three equipped slots get a random index from 10 to 16.
 				for (int i = 3; i < PlayerCards.Equipped.Count; i++)
-					cardsProc.Add(Random.Range(10, 17));
+					cardIds.Add(Random.Range(10, 17));
 				string name = AI.BotNames.GetName();
 				// Bot card power scales the player's summed card power by the strength, so 1.1
 				// makes bots about 10% stronger.
-				TankObject botTank = TankConstructor.GetTank(name, AI.DuelistCards.GenerateCards(playerPower * power, cardsProc.ToArray()));
+				TankObject botTank = TankConstructor.GetTank(name, AI.DuelistCards.GenerateCards(playerPower * power, cardIds.ToArray()));
 				botTank.TankController.SetTeam(botIndex % 2 == 0 ? 1 : 0);
 				botTank.TankController.SetName(name);
                 botTank.TankRenderer.Init(botTank.TankController.Team);
