@@ -55,9 +55,9 @@ namespace Hangar.CardInfo
                 paramElements = paramsParent.GetComponentsInChildren<ParamField>(true).ToList();
             }
 
-            // Level 20 is the cap here: upgrade is disabled and the price shows "MAX". Upgrade
-            // checks the same bound, so the three places must change together.
-            upgradeButton.interactable = card.Level < 20;
+            // At Card.MaxLevel upgrade is disabled and the price shows "MAX". Upgrade checks the
+            // same bound.
+            upgradeButton.interactable = card.Level < Card.MaxLevel;
 
             var equipped = PlayerCards.Equipped.Contains(card);
             sellButton.interactable = true;
@@ -65,7 +65,7 @@ namespace Hangar.CardInfo
             takeOffButton.gameObject.SetActive(equipped);
 
             sellPrice.text = PlayerCards.GetSellPrice(card).ToString();
-            upgradePrice.text = card.Level < 20 ? CardList.GetUpgradePrice(card.Level).ToString() : "MAX";
+            upgradePrice.text = card.Level < Card.MaxLevel ? CardList.GetUpgradePrice(card.Level).ToString() : "MAX";
 
             RefreshValues();
         }
@@ -137,7 +137,7 @@ namespace Hangar.CardInfo
 
         public void Upgrade()
         {
-            if (card.Level >= 20)
+            if (card.Level >= Card.MaxLevel)
             {
                 return;
             }
