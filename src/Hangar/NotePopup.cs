@@ -81,8 +81,7 @@ namespace Hangar {
       var height = message.preferredHeight;
       // Text wider than maxWidth is capped to maxWidth; height gets 60 units of padding.
       var count = Mathf.CeilToInt(width / maxWidth);
-      Vector2 s = new Vector2(count > 1 ? maxWidth : width, height + 60);
-      field.sizeDelta = s;
+      field.sizeDelta = new Vector2(count > 1 ? maxWidth : width, height + 60);
     }
 
     /// <summary>
