@@ -60,9 +60,9 @@ namespace Hangar.CasePanel
         private void Refresh()
         {
             if (@case == null) return;
-            var @caseData = GetCase(@case.CaseID);
-            title.text = @caseData.Name.s();
-            icon.sprite = @caseData.Icon;
+            var caseData = GetCase(@case.CaseID);
+            title.text = caseData.Name.s();
+            icon.sprite = caseData.Icon;
             
             caseTimer.Show(@case.OpenAt, null);
 
