@@ -219,7 +219,7 @@ namespace Hangar.Equipment
             for (int i = 0; i < PlayerInfo.PlayerCards.Cards.Count; i++)
             {
                 // The action weapon tab also lists passive cards.
-                if (PlayerInfo.PlayerCards.Cards[i].CardBase.Type == this.selectedType
+                if (PlayerInfo.PlayerCards.Cards[i].CardBase.Type == selectedType
                     || (selectedType == CardBase.CardType.ActionWeapon && PlayerInfo.PlayerCards.Cards[i].CardBase.Type == CardBase.CardType.Passive))
                 {
                     list.Add(PlayerInfo.PlayerCards.Cards[i]);
