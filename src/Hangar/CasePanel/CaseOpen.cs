@@ -80,10 +80,10 @@ namespace Hangar.CasePanel
             // an earlier reward.
             duplicates.Clear();
             sellValue = 0;
-            int t = 0;
+            int elementIndex = 0;
             for (int i = 0; i < reward.Cards.Count; i++)
             {
-                var element = cardObjects.GetElementOrClone(t++);
+                var element = cardObjects.GetElementOrClone(elementIndex++);
                 // IsDuplicate is asked per reward card, against the collection the player has at
                 // that moment.
                 var isDuplicate = PlayerCards.IsDuplicate(reward.Cards[i]);
@@ -99,23 +99,23 @@ namespace Hangar.CasePanel
                 animTransforms.Add(element.transform);
             }
 
-            while (t < cardObjects.Count)
+            while (elementIndex < cardObjects.Count)
             {
-                cardObjects[t++].gameObject.SetActive(false);
+                cardObjects[elementIndex++].gameObject.SetActive(false);
             }
 
-            t = 0;
+            elementIndex = 0;
             for (int i = 0; i < reward.Money.Count; i++)
             {
-                var element = moneyElements.GetElementOrClone(t++);
+                var element = moneyElements.GetElementOrClone(elementIndex++);
                 element.Show(reward.Money[i]);
                 element.gameObject.SetActive(true);
                 
                 animTransforms.Add(element.transform);
             }
-            while (t < moneyElements.Count)
+            while (elementIndex < moneyElements.Count)
             {
-                moneyElements[t++].gameObject.SetActive(false);
+                moneyElements[elementIndex++].gameObject.SetActive(false);
             }
 
             if (duplicates.Count > 0)
