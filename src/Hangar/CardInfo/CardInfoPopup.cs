@@ -89,15 +89,15 @@ namespace Hangar.CardInfo
         private void RefreshValues()
         {
             var valuesInfo = card.ValuesInfo;
-            // t counts rows that have been filled; everything from t on is hidden below, so
+            // rowIndex counts filled rows; every row from rowIndex on is hidden below, so
             // leftover rows from a card with more params do not stay visible.
-            int t = 0;
+            int rowIndex = 0;
 
             if (valuesInfo != null)
             {
                 for (int i = 0; i < valuesInfo.Count; i++)
                 {
-                    var element = paramElements.GetElementOrClone(t++);
+                    var element = paramElements.GetElementOrClone(rowIndex++);
                     element.Show(
                         CardList.GetParamIcon(valuesInfo[i].Type), 
                         string.IsNullOrEmpty(valuesInfo[i].Name) ? valuesInfo[i].Type.ToString().s() : valuesInfo[i].Name.s(),
@@ -107,9 +107,9 @@ namespace Hangar.CardInfo
 
             }
 
-            while (t < paramElements.Count)
+            while (rowIndex < paramElements.Count)
             {
-                paramElements[t++].gameObject.SetActive(false);
+                paramElements[rowIndex++].gameObject.SetActive(false);
             }
         }
 
