@@ -106,20 +106,20 @@ namespace Hangar.Equipment
             }
         }
 
-        private void DropCard(CardObject card, PointerEventData eventData)
+        private void DropCard(CardObject cardObject, PointerEventData eventData)
         {
             GetPointerTarget(eventData);
             // Dropping on the list, or dropping an already equipped card, is cancelled.
-            if (pointerTarget == RaycastTargetType.CardScroll || PlayerInfo.PlayerCards.Equipped.Contains(card.Card))
+            if (pointerTarget == RaycastTargetType.CardScroll || PlayerInfo.PlayerCards.Equipped.Contains(cardObject.Card))
             {
-                card.Return();
+                cardObject.Return();
                 return;
             }
             // Cards that are neither action weapons nor passives do not use slots and are equipped
             // directly.
-            if (card.Card.CardBase.Type != CardBase.CardType.ActionWeapon && card.Card.CardBase.Type != CardBase.CardType.Passive)
+            if (cardObject.Card.CardBase.Type != CardBase.CardType.ActionWeapon && cardObject.Card.CardBase.Type != CardBase.CardType.Passive)
             {
-                PlayerInfo.PlayerCards.EquipCard(card.Card);
+                PlayerInfo.PlayerCards.EquipCard(cardObject.Card);
             }
             else if (pointerTarget == RaycastTargetType.Slot)
             {
@@ -130,9 +130,9 @@ namespace Hangar.Equipment
                     if (PlayerInfo.PlayerCards.PullOffCard(pointerTargetSlot.Card))
                     {
                         pointerTargetSlot.PlaceCard(null);
-                        if (PlayerInfo.PlayerCards.EquipCard(card.Card))
+                        if (PlayerInfo.PlayerCards.EquipCard(cardObject.Card))
                         {
-                            pointerTargetSlot.PlaceCard(card.Card);
+                            pointerTargetSlot.PlaceCard(cardObject.Card);
                         }
                     }
                 }
@@ -142,14 +142,14 @@ namespace Hangar.Equipment
                 // Dropped anywhere else: fill the first empty slot that equip accepts.
                 for (int i = 0; i < cardSlots.Length; i++)
                 {
-                    if (cardSlots[i].Card == null && PlayerInfo.PlayerCards.EquipCard(card.Card))
+                    if (cardSlots[i].Card == null && PlayerInfo.PlayerCards.EquipCard(cardObject.Card))
                     {
-                        cardSlots[i].PlaceCard(card.Card);
+                        cardSlots[i].PlaceCard(cardObject.Card);
                         break;
                     }
                 }
             }
-            card.Return();
+            cardObject.Return();
             RefreshPull();
         }
 
@@ -164,9 +164,9 @@ namespace Hangar.Equipment
                 
         }
 
-        private void CardSelect(CardObject card)
+        private void CardSelect(CardObject cardObject)
         {
-            ScreenController.Show<CardInfoPopup>(new object[] { card.Card });
+            ScreenController.Show<CardInfoPopup>(new object[] { cardObject.Card });
             Amplitude.Instance.logEvent("card_info");
         }
 
