@@ -150,7 +150,7 @@ namespace Hangar.Equipment
                 }
             }
             cardObject.Return();
-            RefreshPull();
+            RefreshPool();
         }
 
         private void OnCardsUpdate(Card card)
@@ -159,7 +159,7 @@ namespace Hangar.Equipment
             if (isActiveAndEnabled)
             {
                 RefreshSlots();
-                RefreshPull();
+                RefreshPool();
             }
                 
         }
@@ -190,7 +190,7 @@ namespace Hangar.Equipment
             {
                 hangarCamera.MovePosition(HangarCamera.CameraPositionType.Right);
             }
-            RefreshPull();
+            RefreshPool();
         }
 
         private void RefreshSlots()
@@ -213,7 +213,7 @@ namespace Hangar.Equipment
             }
         }
 
-        private void RefreshPull()
+        private void RefreshPool()
         {
             var list = new List<Card>();
             for (int i = 0; i < PlayerInfo.PlayerCards.Cards.Count; i++)
@@ -271,14 +271,14 @@ namespace Hangar.Equipment
         public void Equip(Card card)
         {
             PlayerInfo.PlayerCards.EquipCard(card);
-            RefreshPull();
+            RefreshPool();
         }
 
         public void ShowType(CardBase.CardType type)
         {
             selectedType = type;
             listRefreshed = false;
-            RefreshPull();
+            RefreshPool();
         }
 
         private void OnDestroy()
