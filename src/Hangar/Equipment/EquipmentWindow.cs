@@ -248,15 +248,15 @@ namespace Hangar.Equipment
                 var equipped = PlayerInfo.PlayerCards.Equipped.Contains(list[i]);
 
                 // Reuses pooled tiles in order and clones more when the list is longer.
-                var obj = Default.Utils.Utils.GetElementOrClone(cardObjects, objIndex++);
-                obj.Show(list[i], equipped, Equip, DropCard, CardSelect, DragCardsScroll);
-                obj.transform.SetParent(cardsField);
+                var cardObject = Default.Utils.Utils.GetElementOrClone(cardObjects, objIndex++);
+                cardObject.Show(list[i], equipped, Equip, DropCard, CardSelect, DragCardsScroll);
+                cardObject.transform.SetParent(cardsField);
                 // On the first build after a type change each tile takes its list place and
                 // equipped cards move to the top, so later refreshes don't reshuffle tiles under
                 // the player.
                 if(!listRefreshed)
                 {
-                    obj.transform.SetSiblingIndex(equipped ? 0 : i);
+                    cardObject.transform.SetSiblingIndex(equipped ? 0 : i);
                 }
             }
 
