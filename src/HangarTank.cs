@@ -72,23 +72,23 @@ public class HangarTank : MonoBehaviour {
         var newTower = Instantiate(((TowerCardBase) card.CardBase).TowerObject);
         if (weapon != null) {
           // Weapons are resized to the new tower's slot count: extra slots get copies of the first
-          // weapon, surplus ones are destroyed; with 1 weapon and 3 places, w[1] and w[2] are
+          // weapon, surplus ones are destroyed; with 1 weapon and 3 places, entries 1 and 2 are
           // clones of weapon[0].
           if (weapon.Length != newTower.WeaponPlace.Length) {
-            var w = new WeaponObject[newTower.WeaponPlace.Length];
-            for (int i = 0; i < weapon.Length || i < w.Length; i++) {
+            var newWeapons = new WeaponObject[newTower.WeaponPlace.Length];
+            for (int i = 0; i < weapon.Length || i < newWeapons.Length; i++) {
               if (i >= weapon.Length) {
-                w[i] = Instantiate(weapon[0]);
+                newWeapons[i] = Instantiate(weapon[0]);
               }
-              else if (i >= w.Length) {
+              else if (i >= newWeapons.Length) {
                 Destroy(weapon[i].gameObject);
               }
               else {
-                w[i] = weapon[i];
+                newWeapons[i] = weapon[i];
               }
             }
 
-            weapon = w;
+            weapon = newWeapons;
           }
 
           // Weapons are reparented before the old tower is destroyed so they are not destroyed
@@ -119,9 +119,9 @@ public class HangarTank : MonoBehaviour {
       case CardBase.CardType.Weapon: {
         // With no tower yet, one weapon is made and left unparented until a tower arrives.
         var len = tower == null ? 1 : tower.WeaponPlace.Length;
-        var w = new WeaponObject[len];
-        for (int i = 0; i < w.Length; i++) {
-          w[i] = Instantiate(((WeaponCardBase) card.CardBase).WeaponObject);
+        var newWeapons = new WeaponObject[len];
+        for (int i = 0; i < newWeapons.Length; i++) {
+          newWeapons[i] = Instantiate(((WeaponCardBase) card.CardBase).WeaponObject);
         }
 
         if (weapon != null) {
@@ -130,7 +130,7 @@ public class HangarTank : MonoBehaviour {
           }
         }
 
-        weapon = w;
+        weapon = newWeapons;
 
         if (tower != null) {
           for (int i = 0; i < weapon.Length; i++) {
