@@ -55,9 +55,9 @@ namespace Hangar.CardInfo
                 paramElements = paramsParent.GetComponentsInChildren<ParamField>(true).ToList();
             }
 
-            // Level 20 is the cap here: upgrade is disabled and the price shows "MAX". Upgrade
-            // checks the same bound, so the three places must change together.
-            upgradeButton.interactable = card.Level < 20;
+            // At Card.MaxLevel upgrade is disabled and the price shows "MAX". Upgrade checks the
+            // same bound.
+            upgradeButton.interactable = card.Level < Card.MaxLevel;
 
             var equipped = PlayerCards.Equipped.Contains(card);
             sellButton.interactable = true;
@@ -65,7 +65,7 @@ namespace Hangar.CardInfo
             takeOffButton.gameObject.SetActive(equipped);
 
             sellPrice.text = PlayerCards.GetSellPrice(card).ToString();
-            upgradePrice.text = card.Level < 20 ? CardList.GetUpgradePrice(card.Level).ToString() : "MAX";
+            upgradePrice.text = card.Level < Card.MaxLevel ? CardList.GetUpgradePrice(card.Level).ToString() : "MAX";
 
             RefreshValues();
         }
@@ -89,15 +89,15 @@ namespace Hangar.CardInfo
         private void RefreshValues()
         {
             var valuesInfo = card.ValuesInfo;
-            // t counts rows that have been filled; everything from t on is hidden below, so
+            // rowIndex counts filled rows; every row from rowIndex on is hidden below, so
             // leftover rows from a card with more params do not stay visible.
-            int t = 0;
+            int rowIndex = 0;
 
             if (valuesInfo != null)
             {
                 for (int i = 0; i < valuesInfo.Count; i++)
                 {
-                    var element = paramElements.GetElementOrClone(t++);
+                    var element = paramElements.GetElementOrClone(rowIndex++);
                     element.Show(
                         CardList.GetParamIcon(valuesInfo[i].Type), 
                         string.IsNullOrEmpty(valuesInfo[i].Name) ? valuesInfo[i].Type.ToString().s() : valuesInfo[i].Name.s(),
@@ -107,9 +107,9 @@ namespace Hangar.CardInfo
 
             }
 
-            while (t < paramElements.Count)
+            while (rowIndex < paramElements.Count)
             {
-                paramElements[t++].gameObject.SetActive(false);
+                paramElements[rowIndex++].gameObject.SetActive(false);
             }
         }
 
@@ -137,7 +137,7 @@ namespace Hangar.CardInfo
 
         public void Upgrade()
         {
-            if (card.Level >= 20)
+            if (card.Level >= Card.MaxLevel)
             {
                 return;
             }

@@ -106,20 +106,20 @@ namespace Hangar.Equipment
             }
         }
 
-        private void DropCard(CardObject card, PointerEventData eventData)
+        private void DropCard(CardObject cardObject, PointerEventData eventData)
         {
             GetPointerTarget(eventData);
             // Dropping on the list, or dropping an already equipped card, is cancelled.
-            if (pointerTarget == RaycastTargetType.CardScroll || PlayerInfo.PlayerCards.Equipped.Contains(card.Card))
+            if (pointerTarget == RaycastTargetType.CardScroll || PlayerInfo.PlayerCards.Equipped.Contains(cardObject.Card))
             {
-                card.Return();
+                cardObject.Return();
                 return;
             }
             // Cards that are neither action weapons nor passives do not use slots and are equipped
             // directly.
-            if (card.Card.CardBase.Type != CardBase.CardType.ActionWeapon && card.Card.CardBase.Type != CardBase.CardType.Passive)
+            if (cardObject.Card.CardBase.Type != CardBase.CardType.ActionWeapon && cardObject.Card.CardBase.Type != CardBase.CardType.Passive)
             {
-                PlayerInfo.PlayerCards.EquipCard(card.Card);
+                PlayerInfo.PlayerCards.EquipCard(cardObject.Card);
             }
             else if (pointerTarget == RaycastTargetType.Slot)
             {
@@ -130,9 +130,9 @@ namespace Hangar.Equipment
                     if (PlayerInfo.PlayerCards.PullOffCard(pointerTargetSlot.Card))
                     {
                         pointerTargetSlot.PlaceCard(null);
-                        if (PlayerInfo.PlayerCards.EquipCard(card.Card))
+                        if (PlayerInfo.PlayerCards.EquipCard(cardObject.Card))
                         {
-                            pointerTargetSlot.PlaceCard(card.Card);
+                            pointerTargetSlot.PlaceCard(cardObject.Card);
                         }
                     }
                 }
@@ -142,15 +142,15 @@ namespace Hangar.Equipment
                 // Dropped anywhere else: fill the first empty slot that equip accepts.
                 for (int i = 0; i < cardSlots.Length; i++)
                 {
-                    if (cardSlots[i].Card == null && PlayerInfo.PlayerCards.EquipCard(card.Card))
+                    if (cardSlots[i].Card == null && PlayerInfo.PlayerCards.EquipCard(cardObject.Card))
                     {
-                        cardSlots[i].PlaceCard(card.Card);
+                        cardSlots[i].PlaceCard(cardObject.Card);
                         break;
                     }
                 }
             }
-            card.Return();
-            RefreshPull();
+            cardObject.Return();
+            RefreshPool();
         }
 
         private void OnCardsUpdate(Card card)
@@ -159,14 +159,14 @@ namespace Hangar.Equipment
             if (isActiveAndEnabled)
             {
                 RefreshSlots();
-                RefreshPull();
+                RefreshPool();
             }
                 
         }
 
-        private void CardSelect(CardObject card)
+        private void CardSelect(CardObject cardObject)
         {
-            ScreenController.Show<CardInfoPopup>(new object[] { card.Card });
+            ScreenController.Show<CardInfoPopup>(new object[] { cardObject.Card });
             Amplitude.Instance.logEvent("card_info");
         }
 
@@ -190,7 +190,7 @@ namespace Hangar.Equipment
             {
                 hangarCamera.MovePosition(HangarCamera.CameraPositionType.Right);
             }
-            RefreshPull();
+            RefreshPool();
         }
 
         private void RefreshSlots()
@@ -213,13 +213,13 @@ namespace Hangar.Equipment
             }
         }
 
-        private void RefreshPull()
+        private void RefreshPool()
         {
             var list = new List<Card>();
             for (int i = 0; i < PlayerInfo.PlayerCards.Cards.Count; i++)
             {
                 // The action weapon tab also lists passive cards.
-                if (PlayerInfo.PlayerCards.Cards[i].CardBase.Type == this.selectedType
+                if (PlayerInfo.PlayerCards.Cards[i].CardBase.Type == selectedType
                     || (selectedType == CardBase.CardType.ActionWeapon && PlayerInfo.PlayerCards.Cards[i].CardBase.Type == CardBase.CardType.Passive))
                 {
                     list.Add(PlayerInfo.PlayerCards.Cards[i]);
@@ -248,15 +248,15 @@ namespace Hangar.Equipment
                 var equipped = PlayerInfo.PlayerCards.Equipped.Contains(list[i]);
 
                 // Reuses pooled tiles in order and clones more when the list is longer.
-                var obj = Default.Utils.Utils.GetElementOrClone(cardObjects, objIndex++);
-                obj.Show(list[i], equipped, Equip, DropCard, CardSelect, DragCardsScroll);
-                obj.transform.SetParent(cardsField);
+                var cardObject = Default.Utils.Utils.GetElementOrClone(cardObjects, objIndex++);
+                cardObject.Show(list[i], equipped, Equip, DropCard, CardSelect, DragCardsScroll);
+                cardObject.transform.SetParent(cardsField);
                 // On the first build after a type change each tile takes its list place and
                 // equipped cards move to the top, so later refreshes don't reshuffle tiles under
                 // the player.
                 if(!listRefreshed)
                 {
-                    obj.transform.SetSiblingIndex(equipped ? 0 : i);
+                    cardObject.transform.SetSiblingIndex(equipped ? 0 : i);
                 }
             }
 
@@ -271,14 +271,14 @@ namespace Hangar.Equipment
         public void Equip(Card card)
         {
             PlayerInfo.PlayerCards.EquipCard(card);
-            RefreshPull();
+            RefreshPool();
         }
 
         public void ShowType(CardBase.CardType type)
         {
             selectedType = type;
             listRefreshed = false;
-            RefreshPull();
+            RefreshPool();
         }
 
         private void OnDestroy()
