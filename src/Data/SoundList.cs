@@ -40,7 +40,7 @@ namespace Data
         }
 
 
-        public static AudioClip GetChestId(string name)
+        public static AudioClip GetSound(string name)
         {
             Init();
             // An unknown name throws KeyNotFoundException instead of returning null.

@@ -133,7 +133,7 @@ namespace Dordevel
 
             // Throws if the name is not in SoundList; unlike Play(string), there is no existence
             // check here.
-            instance.MusicSource.clip = SoundList.GetChestId(name);
+            instance.MusicSource.clip = SoundList.GetSound(name);
             instance.MusicSource.Play();
         }
 
