@@ -84,22 +84,22 @@ public class Card
             return;
         }
 
-        float rare = Data.CardList.GetRareMultiplier(Rare);
-        power = (int)Math.Round(CardBase.LevelValue(cardBase.Power, Level) * rare);
+        float multiplier = Data.CardList.GetRareMultiplier(Rare);
+        power = (int)Math.Round(CardBase.LevelValue(cardBase.Power, Level) * multiplier);
 
         var parameters = cardBase.Params ?? new CardBase.CardParam[0];
         values = new TankParams.ParamValue[parameters.Length];
         valuesInfo = new List<ValueInfo>();
         for (int i = 0; i < parameters.Length; i++)
         {
-            float value = CardBase.LevelValue(parameters[i].Levels, Level) * rare;
+            float value = CardBase.LevelValue(parameters[i].Levels, Level) * multiplier;
             values[i] = new TankParams.ParamValue { Type = parameters[i].Type, Value = value };
             valuesInfo.Add(new ValueInfo
             {
                 Type = parameters[i].Type,
                 Name = parameters[i].Name,
                 Value = Format(parameters[i].Type, value),
-                NextLevelValue = Level < MaxLevel ? Format(parameters[i].Type, CardBase.LevelValue(parameters[i].Levels, Level + 1) * rare) : string.Empty
+                NextLevelValue = Level < MaxLevel ? Format(parameters[i].Type, CardBase.LevelValue(parameters[i].Levels, Level + 1) * multiplier) : string.Empty
             });
         }
     }
