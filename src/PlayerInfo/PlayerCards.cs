@@ -20,11 +20,11 @@ namespace PlayerInfo {
 
         public static int Power {
             get {
-                int count = 0;
+                int power = 0;
                 for (int i = 0; i < Equipped.Count; i++) {
-                    count += Equipped[i].Power;
+                    power += Equipped[i].Power;
                 }
-                return count;
+                return power;
             }
         }
 
