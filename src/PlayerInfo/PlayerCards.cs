@@ -272,8 +272,7 @@ namespace PlayerInfo {
 
         public static int GetSellPrice (Card card) {
             // Depends only on rarity, not level. Rarity value 2 sells for (2 + 1) * 100 = 300.
-            int price = ((int)card.Rare + 1) * 100;
-            return price;
+            return ((int)card.Rare + 1) * 100;
         }
 
         public static void SellCard (Card card) {
