@@ -51,7 +51,7 @@ namespace PlayerInfo
             // entries are ignored.
             for (int i = 0; i < keys.Length && i < values.Length; i++)
             {
-                PlayerStatistics.values.Add((ParamType)keys[i], (int)values[i]);
+                PlayerStatistics.values.Add((ParamType)keys[i], values[i]);
                 usedKeys.Add((ParamType)keys[i]);
             }
 
