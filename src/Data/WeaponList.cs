@@ -146,7 +146,7 @@ namespace Data
                 // Rejects a table older than the local config. Numbers are read by Sheet.Float,
                 // whatever the device culture. Example: remote "2" against local "3" throws, so no
                 // values are applied.
-                if (version == null || Sheet.Float(version) < Sheet.Float(WeaponList.instance.Version))
+                if (version == null || Sheet.Float(version) < Sheet.Float(instance.Version))
                     throw new ArgumentException("version from GD is not correct");
 
                 // read table
@@ -204,20 +204,20 @@ namespace Data
                             if (type == "Weapon")
                             {
                                 // weapons
-                                for (int j = 0; j < WeaponList.instance.items.Count; j++)
-                                    if (WeaponList.instance.items[j].ID == id)
+                                for (int j = 0; j < instance.items.Count; j++)
+                                    if (instance.items[j].ID == id)
                                     {
-                                        weapon = WeaponList.instance.items[j];
+                                        weapon = instance.items[j];
                                         break;
                                     }
                             }
                             else
                             {
                                 // shields & mines & healspots
-                                for (int j = 0; j < WeaponList.instance.shields.Count; j++)
-                                    if (WeaponList.instance.shields[j].ID == id)
+                                for (int j = 0; j < instance.shields.Count; j++)
+                                    if (instance.shields[j].ID == id)
                                     {
-                                        actionWeapon = WeaponList.instance.shields[j];
+                                        actionWeapon = instance.shields[j];
                                         break;
                                     }
 
@@ -225,19 +225,19 @@ namespace Data
                                 // that contains the ID wins.
                                 if (actionWeapon != null) break;
 
-                                for (int j = 0; j < WeaponList.instance.mines.Count; j++)
-                                    if (WeaponList.instance.mines[j].ID == id)
+                                for (int j = 0; j < instance.mines.Count; j++)
+                                    if (instance.mines[j].ID == id)
                                     {
-                                        actionWeapon = WeaponList.instance.mines[j];
+                                        actionWeapon = instance.mines[j];
                                         break;
                                     }
 
                                 if (actionWeapon != null) break;
 
-                                for (int j = 0; j < WeaponList.instance.healSpots.Count; j++)
-                                    if (WeaponList.instance.healSpots[j].ID == id)
+                                for (int j = 0; j < instance.healSpots.Count; j++)
+                                    if (instance.healSpots[j].ID == id)
                                     {
-                                        actionWeapon = WeaponList.instance.healSpots[j];
+                                        actionWeapon = instance.healSpots[j];
                                         break;
                                     }
                             }
@@ -349,7 +349,7 @@ namespace Data
 
                 // The version is only stored when the whole table parsed; any exception above
                 // skips it, and the values applied before the failure stay in place.
-                WeaponList.instance.Version = version;
+                instance.Version = version;
             }
             catch (Exception)
             {
@@ -366,7 +366,7 @@ namespace Data
         /// </summary>
         private static void LoadEnd()
         {
-            WeaponList.instance.FillDictionaries();
+            instance.FillDictionaries();
             if (onLoadEnd != null)
             {
                 // Cleared before the call, so a load that the callback starts keeps its own.
