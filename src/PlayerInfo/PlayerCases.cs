@@ -41,8 +41,8 @@ namespace PlayerInfo
             /// </summary>
             public CaseRow(Case @case)
             {
-                this.CaseID = @case.ID;
-                this.OpenAt = SynchronizedTime.Time.AddSeconds(@case.TimeToOpen);
+                CaseID = @case.ID;
+                OpenAt = SynchronizedTime.Time.AddSeconds(@case.TimeToOpen);
             }
 
 
@@ -55,15 +55,15 @@ namespace PlayerInfo
                 try
                 {
                     var split = data.Split('|');
-                    this.CaseID = Convert.ToInt32(split[0]);
-                    this.OpenAt = new System.DateTime(Convert.ToInt64(split[1]));
+                    CaseID = Convert.ToInt32(split[0]);
+                    OpenAt = new System.DateTime(Convert.ToInt64(split[1]));
                 }
                 catch (Exception)
                 {
                     // Any malformed row falls back to case 0 with a fresh full timer instead of
                     // failing the whole load, so one bad entry never discards the others.
-                    this.CaseID = 0;
-                    this.OpenAt = SynchronizedTime.Time.AddSeconds(CaseList.GetCase(0).TimeToOpen);
+                    CaseID = 0;
+                    OpenAt = SynchronizedTime.Time.AddSeconds(CaseList.GetCase(0).TimeToOpen);
                 }
             }
 
@@ -88,8 +88,8 @@ namespace PlayerInfo
 
             public CaseReward()
             {
-                this.Cards = new List<Card>();
-                this.Money = new List<Price>();
+                Cards = new List<Card>();
+                Money = new List<Price>();
             }
         }
 
