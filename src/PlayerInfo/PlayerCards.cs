@@ -20,11 +20,11 @@ namespace PlayerInfo {
 
         public static int Power {
             get {
-                int count = 0;
+                int power = 0;
                 for (int i = 0; i < Equipped.Count; i++) {
-                    count += Equipped[i].Power;
+                    power += Equipped[i].Power;
                 }
-                return count;
+                return power;
             }
         }
 
@@ -272,8 +272,7 @@ namespace PlayerInfo {
 
         public static int GetSellPrice (Card card) {
             // Depends only on rarity, not level. Rarity value 2 sells for (2 + 1) * 100 = 300.
-            int price = ((int)card.Rare + 1) * 100;
-            return price;
+            return ((int)card.Rare + 1) * 100;
         }
 
         public static void SellCard (Card card) {
