@@ -30,8 +30,8 @@ namespace Game.Tank
         /// <summary>Проинициализировать объекты всех колес</summary>
         private void FindWheels()
         {
-            // Includes inactive wheels only if they are active, because GetComponentsInChildren is
-            // called without includeInactive.
+            // Skips inactive wheels, because GetComponentsInChildren is called without
+            // includeInactive.
             wheels = wheelsParent.GetComponentsInChildren<IWheels>();
         }
 
