@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 
 namespace Default.Utils
@@ -142,7 +141,7 @@ namespace Default.Utils
                 if (string.IsNullOrEmpty(row[j]) || row[j] == '\r'.ToString())
                     list.Add(0f);
                 else
-                    list.Add(Convert.ToSingle(row[j].Replace(',', '.'), CultureInfo.InvariantCulture));
+                    list.Add(Data.Sheet.Float(row[j]));
             }
 
             // Trailing zeros are trimmed, including real zeros at the end; for example, 1,0,2,0,0
